@@ -1,0 +1,14 @@
+namespace QUAVERIX.Views
+{
+    public partial class ActivationPage : ContentPage
+    {
+        /// <summary>
+        /// Code-behind only loads the XAML; bindings like IsBusy resolve against BindingContext.
+        /// </summary>
+        public ActivationPage()
+        {
+            // Must run first so named XAML elements exist before use.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using QUAVERIX.Services;
+using QUAVERIX.ViewModels;
+using Syncfusion.Maui.Toolkit.Calendar;
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Xaml;
+using Microsoft.Maui.Controls.Shapes;
+using Microsoft.Maui.Graphics;
+using Microsoft.Maui.Layouts;
+using Microsoft.Maui.Storage;
+using Syncfusion.Maui.Toolkit.EffectsView;
+namespace QUAVERIX.Views;
+public partial class ClientDetailPage : ContentPage
+{
+    private sealed partial class DetailState
+    {
+    }
+}

@@ -1,0 +1,16 @@
+using QUAVERIX.Models;
+using WinRT;
+namespace QUAVERIX.Views;
+
+public partial class ClientDetailPage : ContentPage
+{
+    private sealed partial class DetailState
+    {
+        /// <summary>
+        /// Only constructor; creating a DetailState takes no arguments and sets nothing.
+        /// </summary>
+        public DetailState()
+        {
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using QUAVERIX.Utilities;
+using QUAVERIX.ViewsModels;
+
+namespace QUAVERIX.Views;
+
+/// <summary>
+/// Views/DashboardPage.xaml.cs
+/// </summary>
+public partial class DashboardPage : ContentPage
+{
+	/// <summary>
+	/// The view model is created by the XAML BindingContext, not injected here.
+	/// </summary>
+	public DashboardPage()
+	{
+		InitializeComponent();
+	}
+}

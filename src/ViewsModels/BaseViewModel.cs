@@ -1,0 +1,17 @@
+using System.Net.Http;
+
+
+namespace QUAVERIX.ViewsModels
+{
+    /// <summary>
+    /// Each view model gets its own HttpClient instance when constructed.
+    /// </summary>
+    public class BaseViewModel
+    {
+        protected readonly HttpClient _client;
+        public BaseViewModel()
+        {
+            _client=new HttpClient();
+        }
+    }
+}
