@@ -26,7 +26,7 @@ public partial class AppShell : Shell
 
         BindingContext = new AppShellViewModel();
 
-        FlyoutHeaderTemplate = new DataTemplate(LoadFlyoutHeader);
+        FlyoutHeaderTemplate = new DataTemplate(LoadFlyoutHeaderTemplate);
 
         Items.Add(CreateMenuItem("MyProfil", "NavigateToMyProfileCommand", "\uE8E8", "ThemeGreenColor"));
         Items.Add(CreateMenuItem("customers", "NavigateToCustomersCommand", "\uE7FB", "ThemeGreenColor"));

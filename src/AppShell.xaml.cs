@@ -68,8 +68,8 @@ namespace QUAVERIX
             Routing.RegisterRoute("TransactionsPage", typeof(Views.TransactionsPage));
             Routing.RegisterRoute("EmployeeListPage", typeof(EmployeeListPage));
             Routing.RegisterRoute("CreateEmployeePage", typeof(CreateEmployeePage));
-            Routing.RegisterRoute("CollectPage", typeof(CollectPage));
-            Routing.RegisterRoute("CustomerDetailPage", typeof(CustomerDetailPage));
+            Routing.RegisterRoute("CollectPage", typeof(CashCollectPage));
+            Routing.RegisterRoute("CustomerDetailPage", typeof(ClientDetailPage));
             Routing.RegisterRoute("MyTodayReportsPage", typeof(MyTodayReportsPage));
             Routing.RegisterRoute("TresoreriePage", typeof(TresoreriePage));
             Routing.RegisterRoute("TransfertListPage", typeof(TransfertListPage));

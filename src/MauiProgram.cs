@@ -4,13 +4,10 @@ using System.Runtime.ExceptionServices;
 using System.Text.Json;
 using System.Threading.Tasks;
 using QUAVERIX.Helpers;
-using QUAVERIX.Hubs;
-using QUAVERIX.Models.Enums;
 using QUAVERIX.Utilities;
-using QUAVERIX.ViewModels;
+using QUAVERIX.ViewsModels;
 using QUAVERIX.Views;
 using CommunityToolkit.Maui;
-using CommunityToolkit.Maui.Core;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Handlers;
 using Syncfusion.Maui.Core.Hosting;
@@ -71,9 +68,10 @@ public static class MauiProgram
 		AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
 		AppDomain.CurrentDomain.FirstChanceException += CurrentDomain_FirstChanceException;
 		TaskScheduler.UnobservedTaskException += TaskScheduler_UnobservedTaskException;
-		// This subscription is Windows-specific, so this startup path compiles and runs only on
-		// the WinUI target.
+#if WINDOWS
+		// This subscription is Windows-specific, so it is made only on the WinUI target.
 		Microsoft.UI.Xaml.Application.Current.UnhandledException += Current_UnhandledException;
+#endif
 
 		MauiAppBuilder builder = MauiApp.CreateBuilder();
 		builder
@@ -196,6 +194,7 @@ public static class MauiProgram
 		OnException?.Invoke(sender, new ExceptionEventArgs("AppDomain.CurrentDomain.UnhandledException", exception));
     }
 
+#if WINDOWS
 	private static void Current_UnhandledException(object? sender, Microsoft.UI.Xaml.UnhandledExceptionEventArgs e)
     {
 		ExceptionEventArgs eventArgs = new ExceptionEventArgs("Microsoft.UI.Xaml.Application.Current.UnhandledException", e.Exception);
@@ -204,4 +203,5 @@ public static class MauiProgram
 		if (eventArgs.Handled)
 			e.Handled = true;
     }
+#endif
 }

@@ -6,7 +6,6 @@ using QUAVERIX.Helpers;
 using QUAVERIX.Models;
 using System.Collections.Generic;
 using System;
-using JWT;
 namespace QUAVERIX;
 /// <summary>
 /// Process-wide session state, created lazily on the first Instance() call.
@@ -46,6 +45,10 @@ public class RuntimeStorage
     {
         get { return _currentUser; }
     }
+
+    /// <summary>The session as the sign-in response gave it: the user and, in Message, the token.</summary>
+    public ApiResponse<UserDto>? AuthResponse =>
+        _currentUser == null ? null : new ApiResponse<UserDto> { Success = true, ResponseData = _currentUser, Message = _jwtToken };
 
     public void SetAuthResponse(ApiResponse<UserDto> data)
     {

@@ -1,7 +1,9 @@
 namespace QUAVERIX.Services;
 
 using System.Collections.ObjectModel;
-using QUAVERIX.Resources.Languages;
+using QUAVERIX.Resources.Langues;
+using PeriodType = QUAVERIX.Models.DataModels.DashboardPeriod;
+using GroupByType = QUAVERIX.Models.DataModels.DashboardGroupBy;
 
 public static class PeriodOrGroupByLocalizer
 {

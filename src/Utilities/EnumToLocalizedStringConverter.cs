@@ -1,7 +1,7 @@
 namespace QUAVERIX.Utilities;
 
 using System.Globalization;
-using QUAVERIX.Resources.Languages;
+using QUAVERIX.Resources.Langues;
 
 
 /// <summary>

@@ -9,6 +9,8 @@ namespace QUAVERIX.Views
         {
             // Must run first so named XAML elements exist before use.
             InitializeComponent();
+            // No view model is declared: IsBusy binds to the page's own IsBusy.
+            BindingContext = this;
         }
     }
 }

@@ -1,6 +1,5 @@
 using QUAVERIX.Services;
-using QUAVERIX.ViewModels;
-using Syncfusion.Maui.Toolkit.Calendar;
+using QUAVERIX.ViewsModels;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
@@ -8,7 +7,6 @@ using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Layouts;
 using Microsoft.Maui.Storage;
-using Syncfusion.Maui.Toolkit.EffectsView;
 namespace QUAVERIX.Views;
 public partial class ClientDetailPage : ContentPage
 {

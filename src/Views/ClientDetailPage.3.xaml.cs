@@ -1,5 +1,4 @@
 using QUAVERIX.Models;
-using WinRT;
 namespace QUAVERIX.Views;
 
 public partial class ClientDetailPage : ContentPage

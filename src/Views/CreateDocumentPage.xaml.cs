@@ -1,4 +1,3 @@
-using QUAVERIX.MVVM;
 using QUAVERIX.ViewsModels;
 namespace QUAVERIX.Views;
 

@@ -15,4 +15,12 @@ public partial class DashboardPage : ContentPage
 	{
 		InitializeComponent();
 	}
+
+	/// <summary>
+	/// Fills the filter pickers once the page is on screen.
+	/// </summary>
+	private async void ContentPage_Loaded(object sender, EventArgs e)
+	{
+		await ((DashboardViewModel)BindingContext).LoadFilters();
+	}
 }

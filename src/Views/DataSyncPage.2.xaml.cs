@@ -8,14 +8,6 @@ namespace QUAVERIX.Views
     public partial class DataSyncPage : ContentPage
     {
         /// <summary>
-        /// Builds the whole view in code; the view model is created here, not injected.
-        /// </summary>
-        public DataSyncPage()
-        {
-            InitializeComponent();
-        }
-
-        /// <summary>
         /// Resource keys must exist in app resources or labels stay blank.
         /// </summary>
         private void InitializeComponent()

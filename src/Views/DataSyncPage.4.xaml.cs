@@ -8,6 +8,8 @@ namespace QUAVERIX.Views;
 
 public partial class DataSyncPage : ContentPage
 {
+	private static object CreateCustomerItem() => new ce().LoadDataTemplate();
+
 	private sealed partial class ce
 	{
 		internal object LoadDataTemplate()

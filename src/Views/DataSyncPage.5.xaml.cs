@@ -10,6 +10,8 @@ namespace QUAVERIX.Views
 {
     public partial class DataSyncPage : global::Microsoft.Maui.Controls.ContentPage
     {
+        private static object CreateTransactionItem() => new cf().LoadDataTemplate();
+
         private sealed partial class cf
         {
             /// <summary>

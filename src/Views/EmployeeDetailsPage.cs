@@ -12,6 +12,21 @@ namespace QUAVERIX.Views
     public partial class EmployeeDetailsPage : ContentPage
     {
         /// <summary>
+        /// Shows the given employee; with no id, the signed-in user's own record (my profile).
+        /// </summary>
+        public EmployeeDetailsPage(Guid? employeeId = null)
+        {
+            InitializeComponent();
+            ((EmployeeDetailsViewModel)BindingContext).EmployeeId = employeeId;
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            ((EmployeeDetailsViewModel)BindingContext).LoadCommand.Execute(null);
+        }
+
+        /// <summary>
         /// Each call creates a new view model as the binding context.
         /// </summary>
         private void InitializeComponent()
@@ -497,6 +512,24 @@ namespace QUAVERIX.Views
 
             var scroll = new ScrollView { Content = content };
             Content = scroll;
+        }
+
+        static object LoadContactTemplate()
+        {
+            var name = new Label { FontAttributes = FontAttributes.Bold };
+            name.SetBinding(Label.TextProperty, new Binding("DisplayName"));
+            var kind = new Label { FontAttributes = FontAttributes.Italic };
+            kind.SetBinding(Label.TextProperty, new Binding("Kind"));
+            return new VerticalStackLayout { Padding = new Thickness(5), Children = { name, kind } };
+        }
+
+        static object LoadDocumentTemplate()
+        {
+            var name = new Label { FontAttributes = FontAttributes.Bold };
+            name.SetBinding(Label.TextProperty, new Binding("DisplayName"));
+            var type = new Label { FontAttributes = FontAttributes.Italic };
+            type.SetBinding(Label.TextProperty, new Binding("DocumentType"));
+            return new VerticalStackLayout { Padding = new Thickness(5), Children = { name, type } };
         }
 
         /// <summary>

@@ -4,8 +4,8 @@ namespace QUAVERIX.Views;
 
 public partial class TransfertListPage : ContentPage
 {
-	private readonly TransferListViewModel _vm;
-	public TransfertListPage(TransferListViewModel vmodel)
+	private readonly TransfertListViewModel _vm;
+	public TransfertListPage(TransfertListViewModel vmodel)
 	{
         _vm = vmodel;
 		InitializeComponent();

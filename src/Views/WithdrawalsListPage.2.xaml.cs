@@ -178,23 +178,23 @@ namespace QUAVERIX.Views
                     ColumnDefinitions = { new ColumnDefinition(GridLength.Star), new ColumnDefinition(GridLength.Star) }
                 };
                 // Created and supervisor: Validate on the left, Reject on the right.
-                actions.Children.Add(ActionButton("Validate", 0, "\uE86C", new Binding("id"), ViewModelBinding("ValidatedCommand"),
+                actions.Children.Add(ActionButton("Validate", 0, "\uE86C", new Binding("Id"), ViewModelBinding("ValidatedCommand"),
                     StateIs("Created"), ViewModelFlag("IsSupervisor", BindingMode.TwoWay, "true")));
-                actions.Children.Add(ActionButton("Reject", 1, "\uE5CD", new Binding("id"), ViewModelBinding("RejectCommand"),
+                actions.Children.Add(ActionButton("Reject", 1, "\uE5CD", new Binding("Id"), ViewModelBinding("RejectCommand"),
                     StateIs("Created"), ViewModelFlag("IsSupervisor", BindingMode.TwoWay, "true")));
                 // Validated and manager: Approve.
-                actions.Children.Add(ActionButton("Approve", 0, "\uE86C", new Binding("id"), ViewModelBinding("ApproveCommand", BindingMode.TwoWay),
+                actions.Children.Add(ActionButton("Approve", 0, "\uE86C", new Binding("Id"), ViewModelBinding("ApproveCommand", BindingMode.TwoWay),
                     StateIs("Validated"), ViewModelFlag("IsManager", BindingMode.TwoWay, "true")));
                 // Approved and supervisor: pay the client on the left, or pay internally on the
                 // right.
-                actions.Children.Add(ActionButton("PayToClient", 0, "\uE86C", new Binding("id"), ViewModelBinding("ConfirmPaymentCommand", BindingMode.TwoWay),
+                actions.Children.Add(ActionButton("PayToClient", 0, "\uE86C", new Binding("Id"), ViewModelBinding("ConfirmPaymentCommand", BindingMode.TwoWay),
                     StateIs("Approved"), ViewModelFlag("IsSupervisor", BindingMode.TwoWay, "True")));
                 // "." passes the whole withdrawal to the command instead of its id.
                 actions.Children.Add(ActionButton("paytobgo", 1, "\uE86C", new Binding("."), ViewModelBinding("ProcessInternalPayment"),
                     StateIs("Approved"), ViewModelFlag("IsSupervisor", BindingMode.Default, "true")));
                 // InternalPaid and the IsBgo flag: confirm the payment with the same command as
                 // PayToClient.
-                actions.Children.Add(ActionButton("confirm", 0, "\uE86C", new Binding("id"), ViewModelBinding("ConfirmPaymentCommand"),
+                actions.Children.Add(ActionButton("confirm", 0, "\uE86C", new Binding("Id"), ViewModelBinding("ConfirmPaymentCommand"),
                     StateIs("InternalPaid"), ViewModelFlag("IsBgo", BindingMode.TwoWay, "true")));
 
                 var details = new VerticalStackLayout();
@@ -207,7 +207,7 @@ namespace QUAVERIX.Views
                 details.Children.Add(new HorizontalStackLayout { Spacing = 10, Children = { ResourceLabel("amount"), amountValue } });
                 // The text shows the raw State value next to a fixed green check icon.
                 details.Children.Add(new HorizontalStackLayout { Spacing = 10, Children = { ResourceLabel("status"), BoundLabel("State"), statusIcon } });
-                details.Children.Add(new HorizontalStackLayout { Spacing = 10, Children = { ResourceLabel("createdon"), BoundLabel("created_at") } });
+                details.Children.Add(new HorizontalStackLayout { Spacing = 10, Children = { ResourceLabel("createdon"), BoundLabel("CreatedAt") } });
                 details.Children.Add(sourceAccountPanel);
                 details.Children.Add(stateFlowImage);
                 details.Children.Add(actions);

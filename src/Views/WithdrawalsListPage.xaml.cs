@@ -9,6 +9,8 @@ public partial class WithdrawalsListPage : ContentPage
     {
         _vm = vmodel;
 		InitializeComponent();
+		// The withdrawal card is built in code (WithdrawalsListPage.2.xaml.cs).
+		WithdrawalsView.ItemTemplate = new DataTemplate(new cs().LoadDataTemplate);
 
 		// Set after InitializeComponent, otherwise the view model declared in the XAML would
 		// replace this one.

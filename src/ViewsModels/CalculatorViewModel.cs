@@ -82,10 +82,8 @@ namespace QUAVERIX.ViewsModels
             {
                 roles.Add(role.Role.Code);
             }
-            // The result is true unless the user has both role codes and fewer than two roles,
-            // which cannot happen together. So any user is marked authorized: with
-            // ["organization_operator"] the first test is already true.
-            if(!roles.Contains("organization_operator") || !roles.Contains("organization_bgo") || roles.Count>=2)
+            // Authorized unless the user's only role is organization_operator or organization_bgo.
+            if(!roles.Contains("organization_operator") && !roles.Contains("organization_bgo") || roles.Count>=2)
             {
                 IsAuthorized = "True";
             }
@@ -104,7 +102,7 @@ namespace QUAVERIX.ViewsModels
         }
         public async Task MyProfilAsync()
         {
-            MyProfilPage myProfilPage = ServiceHelper.GetService<MyProfilPage>();
+            EmployeeDetailsPage myProfilPage = ServiceHelper.GetService<EmployeeDetailsPage>();
             await Shell.Current.Navigation.PushAsync(myProfilPage);
         }
         public async Task WithdrawalsAsync()
@@ -121,7 +119,7 @@ namespace QUAVERIX.ViewsModels
 
         public async Task TransfertsAsync()
         {
-            var model = ServiceHelper.GetService<TransferListViewModel>();
+            var model = ServiceHelper.GetService<TransfertListViewModel>();
             TransfertListPage transfertListPage = new(model);
             await Shell.Current.Navigation.PushAsync(transfertListPage);
         }

@@ -696,7 +696,7 @@ public class ClientDetailViewModel : BaseDirectoryViewModel, INotifyPropertyChan
     {
         var rts = RuntimeStorage.Instance();
         await LoadCountriesAsync();
-        var countries = rts.GetCountries();
+        var countries = await rts.GetCountries();
         // This is a new collection instance, so the notification on the next line is what lets the
         // picker see it.
         Countries = new ObservableCollection<DirectoryItemDto>(countries);
@@ -709,13 +709,13 @@ public class ClientDetailViewModel : BaseDirectoryViewModel, INotifyPropertyChan
             OnPropertyChanged(nameof(SelectedCountry));
         }
 
-        var businessTypes = rts.GetBusinessTypes();
+        var businessTypes = await rts.GetBusinessTypes();
         BusinessTypes = new ObservableCollection<DirectoryItemDto>(businessTypes);
+        OnPropertyChanged(nameof(BusinessTypes));
         var businessType = businessTypes.FirstOrDefault(x => x.Id == Client.BusinessTypeId);
         if (businessType != null)
         {
             SelectedBusinessType = businessType;
-            OnPropertyChanged(nameof(BusinessTypes));
         }
     }
 
@@ -737,7 +737,7 @@ public class ClientDetailViewModel : BaseDirectoryViewModel, INotifyPropertyChan
         {
             Email = Client.Email,
             Address = Client.Address,
-            Dob = DateTime.Parse(Client.Dob),
+            Dob = Client.Dob,
             EntityName = Client.EntityName,
             FirstName = Client.FirstName,
             LastName = Client.LastName,

@@ -12,7 +12,7 @@ namespace QUAVERIX.ViewsModels;
 public class CreateEmployeeViewModel : BaseDirectoryViewModel, INotifyPropertyChanged
 {
     private readonly DirectoryService _directoryService;
-    private readonly EmployeeMobileService _employeeService;
+    private readonly EmployeeService _employeeService;
     public CreateEmployeeModel model;
     private DirectoryItemDto _selectedCountry;
     private LookupDetailsDto _selectedRole;
@@ -27,7 +27,7 @@ public class CreateEmployeeViewModel : BaseDirectoryViewModel, INotifyPropertyCh
     /// </summary>
     public DateTime HiredOn { get; } = DateTime.UtcNow;
 
-    public CreateEmployeeViewModel(EmployeeMobileService employeeService, DirectoryService directoryService) : base(directoryService)
+    public CreateEmployeeViewModel(EmployeeService employeeService, DirectoryService directoryService) : base(directoryService)
     {
         _employeeService = employeeService;
         _directoryService = directoryService;
@@ -41,7 +41,7 @@ public class CreateEmployeeViewModel : BaseDirectoryViewModel, INotifyPropertyCh
     /// Lets the page create the model without arguments by resolving both services from the
     /// container.
     /// </summary>
-    public CreateEmployeeViewModel() : this(ServiceHelper.GetService<EmployeeMobileService>(), ServiceHelper.GetService<DirectoryService>())
+    public CreateEmployeeViewModel() : this(ServiceHelper.GetService<EmployeeService>(), ServiceHelper.GetService<DirectoryService>())
     {
 
     }

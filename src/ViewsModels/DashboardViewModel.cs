@@ -1,29 +1,175 @@
 using System.Collections.ObjectModel;
-using System.Text.Json;
-using Microsoft.Extensions.Logging;
-using QUAVERIX.DataModels.DashboardGlobal;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using CommunityToolkit.Mvvm.Input;
+using QUAVERIX.Models.DataModels;
 using QUAVERIX.Helpers;
-using QUAVERIX.Resources.Languages;
+using QUAVERIX.Resources.Langues;
 using QUAVERIX.Services;
-using QUAVERIX.ViewModels;
+using PeriodType = QUAVERIX.Models.DataModels.DashboardPeriod;
+using GroupByType = QUAVERIX.Models.DataModels.DashboardGroupBy;
 namespace QUAVERIX.ViewsModels;
 
 /// <summary>
 /// ViewsModels/DashboardViewModel.cs
 /// </summary>
 
-public partial class DashboardViewModel : BaseViewModel
+public partial class DashboardViewModel : BaseViewModel, INotifyPropertyChanged
 {
+    readonly IDashboardService api;
+
     #region Constructor
 
     /// <summary>
     /// Localizes the period and grouping labels before the page binds to them.
     /// </summary>
-    public DashboardViewModel()
+    public DashboardViewModel(IDashboardService service)
     {
+        api = service;
         PeriodOrGroupByLocalizer.Initialize(Periods, GroupByItems);
     }
+
+    public DashboardViewModel() : this(ServiceHelper.GetService<IDashboardService>())
+    {
+    }
     #endregion
+
+    public event PropertyChangedEventHandler PropertyChanged;
+
+    protected virtual void OnPropertyChanged(string propertyName)
+    {
+        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+    }
+
+    void Set<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+    {
+        field = value;
+        OnPropertyChanged(propertyName);
+    }
+
+    bool isBusy;
+    public bool IsBusy { get => isBusy; set => Set(ref isBusy, value); }
+
+    public ObservableCollection<CustomKeyValuePair<PeriodType, string>> Periods { get; } =
+        new(Enum.GetValues<PeriodType>().Select(p => new CustomKeyValuePair<PeriodType, string>(p, p.ToString())));
+
+    public ObservableCollection<CustomKeyValuePair<GroupByType, string>> GroupByItems { get; } =
+        new(Enum.GetValues<GroupByType>().Select(g => new CustomKeyValuePair<GroupByType, string>(g, g.ToString())));
+
+    CustomKeyValuePair<PeriodType, string> selectedPeriod;
+    /// <summary>
+    /// The custom period shows the start and end date pickers.
+    /// </summary>
+    public CustomKeyValuePair<PeriodType, string> SelectedPeriod
+    {
+        get => selectedPeriod;
+        set
+        {
+            Set(ref selectedPeriod, value);
+            ShowCustomDate = value?.Key == PeriodType.CustomPeriod;
+        }
+    }
+
+    CustomKeyValuePair<GroupByType, string> selectedGroupBy;
+    public CustomKeyValuePair<GroupByType, string> SelectedGroupBy { get => selectedGroupBy; set => Set(ref selectedGroupBy, value); }
+
+    ObservableCollection<DashboardFilterItem> clients = new(), branches = new(), employees = new(), accounts = new();
+    public ObservableCollection<DashboardFilterItem> Clients { get => clients; set => Set(ref clients, value); }
+    public ObservableCollection<DashboardFilterItem> Branches { get => branches; set => Set(ref branches, value); }
+    public ObservableCollection<DashboardFilterItem> Employees { get => employees; set => Set(ref employees, value); }
+    public ObservableCollection<DashboardFilterItem> Accounts { get => accounts; set => Set(ref accounts, value); }
+
+    DashboardFilterItem selectedClient, selectedBranch, selectedEmployee, selectedAccount;
+    public DashboardFilterItem SelectedClient { get => selectedClient; set => Set(ref selectedClient, value); }
+    public DashboardFilterItem SelectedBranch { get => selectedBranch; set => Set(ref selectedBranch, value); }
+    public DashboardFilterItem SelectedEmployee { get => selectedEmployee; set => Set(ref selectedEmployee, value); }
+    public DashboardFilterItem SelectedAccount { get => selectedAccount; set => Set(ref selectedAccount, value); }
+
+    /// <summary>
+    /// A field agent (BGO) sees only his own branch and work, so those pickers are locked for him.
+    /// </summary>
+    public bool IsNotBgo => RuntimeStorage.Instance().CurrentUser?.Roles.IsInAny(["organization_bgo"]) != true;
+
+    /// <summary>
+    /// Pie only, bars only, or both.
+    /// </summary>
+    public List<string> ChartTypes { get; } = [AppResources.PieChart, AppResources.BarChart, AppResources.PieAndBarChart];
+
+    string selectedChartType;
+    public string SelectedChartType
+    {
+        get => selectedChartType;
+        set
+        {
+            Set(ref selectedChartType, value);
+            ShowPie = value != ChartTypes[1];
+            ShowBar = value != ChartTypes[0];
+        }
+    }
+
+    bool showCustomDate, showDataTables, showPie, showBar;
+    public bool ShowCustomDate { get => showCustomDate; set => Set(ref showCustomDate, value); }
+    public bool ShowDataTables { get => showDataTables; set => Set(ref showDataTables, value); }
+    public bool ShowPie { get => showPie; set => Set(ref showPie, value); }
+    public bool ShowBar { get => showBar; set => Set(ref showBar, value); }
+
+    DateTime? start, end;
+    public DateTime? Start { get => start; set => Set(ref start, value); }
+    public DateTime? End { get => end; set => Set(ref end, value); }
+
+    DashboardReport report = new();
+    public DashboardReport Report { get => report; set => Set(ref report, value); }
+
+    /// <summary>
+    /// Fills the client, employee, branch and account pickers with what the signed-in user may
+    /// filter on; done when the page loads.
+    /// </summary>
+    public async Task LoadFilters()
+    {
+        var response = await api.GetFilterAsync();
+        var datas = response.ResponseData;
+        if (datas is null)
+        {
+            await AlertService.DisplayAlertAsync(TranslateService.Translate("error"), response.Error ?? "");
+            return;
+        }
+
+        if (datas.Clients is not null)
+        {
+            // A placeholder entry is inserted at index 0 and its label counts the real
+            // entries before insertion, e.g. 4 clients give "(4)" in a list of 5.
+            datas.Clients.Insert(0, new DashboardFilterItem() { DisplayName = AppResources.SelectClient + " (" + datas.Clients.Count + ")" });
+            Clients = new ObservableCollection<DashboardFilterItem>(datas.Clients);
+            if (SelectedClient is null)
+            {
+                // An existing client choice survives a reload; only an empty selection
+                // falls back to the placeholder.
+                SelectedClient = Clients.Count > 0 ? Clients[0] : new();
+            }
+        }
+
+        if (datas.Employees is not null)
+        {
+            datas.Employees.Insert(0, new DashboardFilterItem() { DisplayName = AppResources.SelectEmployee + " (" + datas.Employees.Count + ")" });
+            Employees = new ObservableCollection<DashboardFilterItem>(datas.Employees);
+            // Unlike clients, the employee selection is reset on every load.
+            SelectedEmployee = Employees.Count > 0 ? Employees[0] : new();
+        }
+
+        if (datas.Branches is not null)
+        {
+            datas.Branches.Insert(0, new DashboardFilterItem() { DisplayName = AppResources.BranchsCheckboxes + " (" + datas.Branches.Count + ")" });
+            Branches = new ObservableCollection<DashboardFilterItem>(datas.Branches);
+            SelectedBranch = Branches.Count > 0 ? Branches[0] : new();
+        }
+
+        if (datas.Accounts is not null)
+        {
+            datas.Accounts.Insert(0, new DashboardFilterItem() { DisplayName = AppResources.SelectAccount + " (" + datas.Accounts.Count + ")" });
+            Accounts = new ObservableCollection<DashboardFilterItem>(datas.Accounts);
+            SelectedAccount = Accounts.Count > 0 ? Accounts[0] : new();
+        }
+    }
 
     [RelayCommand]
     async Task ProcessTransactions()
@@ -34,11 +180,7 @@ public partial class DashboardViewModel : BaseViewModel
 
         if (!NetworkHelper.IsConnected)
         {
-            await CloseAllPopup();
-            ExceptionLocalizer.HandleException(
-                new NetworkAccessoException(Messages._InternetConnectivityCheck),
-                Messages._InternetConnectivityCheck
-            );
+            await AlertService.DisplayAlertAsync(TranslateService.Translate("error"), AppResources.InternetConnectivityCheck);
             return;
         }
 
@@ -49,22 +191,20 @@ public partial class DashboardViewModel : BaseViewModel
             // Yields once so the busy indicator can render before the heavier work starts.
             await Task.Delay(1);
 
-            await Animate();
-
             Report = new DashboardReport();
 
             // With no period selected, a default Frequency is sent; GroupBy is still applied to
             // it.
-            Frequency CurrentFrequency = new();
+            DashboardRequestModel CurrentFrequency = new(default, default);
 
             if (SelectedPeriod is not null)
             {
-                CurrentFrequency = new(SelectedPeriod.Key, Start, End);
+                CurrentFrequency = CurrentFrequency with { Period = SelectedPeriod.Key };
             }
 
             if (SelectedGroupBy is not null)
             {
-                CurrentFrequency.GroupBy = SelectedGroupBy.Key;
+                CurrentFrequency = CurrentFrequency with { GroupBy = SelectedGroupBy.Key };
             }
 
             DateTime? StartDate = null;
@@ -82,89 +222,19 @@ public partial class DashboardViewModel : BaseViewModel
             }
 
 
-            var clientId = (SelectedClient is not null) ? SelectedClient.AccountId : null;
-            var empClientId = (SelectedEmployee is not null) ? SelectedEmployee.AccountId : null;
-            // SelectedAccount is dereferenced without a null check, so an account must be selected
-            // before this runs.
-            var datas = await api.GetDashboardReport(clientId, empClientId, SelectedAccount.AccountId, CurrentFrequency, StartDate, EndDate, SelectedDashboardPage);
+            var clientId = (SelectedClient is not null) ? SelectedClient.Id : null;
+            var empClientId = (SelectedEmployee is not null) ? SelectedEmployee.Id : null;
+            var datas = await api.GetTransactionsReportsAsync(CurrentFrequency with { ClientId = clientId, EmployeeId = empClientId, AccountId = SelectedAccount?.Id, BranchId = SelectedBranch?.Id, Start = StartDate, End = EndDate });
 
             List<string> errors = [];
 
             if (datas is not null)
             {
 
-                // Personal accounts show the plain balance; every other type shows the solidarity
-                // balance, the contribution ratios and the exchange data as indented JSON.
-                if (SelectedAccount.AccountType == AccountType.Personal)
+                if (datas.ResponseData is not null)
                 {
-                    AccountBalance = datas.AccountBalance ?? 0;
-                    MontantTotalTransactions = AppResources.Dashboard_Balance + " :"
-                    + Device.GetNamedSize(NamedSize.Medium, typeof(Label)) + " " + AccountBalance.ToString("N0");
+                    Report = datas.ResponseData;
                 }
-                else
-                {
-                    AccountBalance = datas.SolidarityBalance ?? 0;
-                    
-                    MontantTotalTransactions = AppResources.SolidarityDashboard_Summary_TotalBalance + " :"
-                    + Device.GetNamedSize(NamedSize.Medium, typeof(Label)) + " " + AccountBalance.ToString("N0");
-                    
-                    NbContributionsAttendees = datas.SolidarityContributionRatio ?? "";
-                    NbContributionsAmountRatio = datas.ContributionAmountRatio ?? "";
-
-                    AccountDatas = JsonSerializer.Serialize<DatasReceptionRoot>(datas.ExchangeDatas, new JsonSerializerOptions { WriteIndented = true });
-                }
-
-                var load = await Load();
-
-
-                if (datas.Report is not null)
-                {
-                    Report = datas.Report;
-                }
-
-                if (datas.Clients is not null)
-                {
-                    // A placeholder entry is inserted at index 0 and its label counts the real
-                    // entries before insertion, e.g. 4 clients give "(4)" in a list of 5.
-                    datas.Clients.Insert(0, new DataModels.AccountGlobal.RelayAccount() { AccountNumber = AppResources.SelectClient + " (" + datas.Clients.Count + ")" });
-                    Clients = new ObservableCollection<DataModels.AccountGlobal.RelayAccount>(datas.Clients);
-                    if (SelectedClient is null)
-                    {
-                        // An existing client choice survives a reload; only an empty selection
-                        // falls back to the placeholder.
-                        SelectedClient = Clients.Count > 0 ? Clients[0] : new();
-                    }
-                }
-
-                if (datas.Employees is not null)
-                {
-                    datas.Employees.Insert(0, new DataModels.AccountGlobal.RelayAccount() { AccountNumber = AppResources.SelectEmployee + " (" + datas.Employees.Count + ")" });
-                    Employees = new ObservableCollection<DataModels.AccountGlobal.RelayAccount>(datas.Employees);
-                    // Unlike clients, the employee selection is reset on every load.
-                    SelectedEmployee = Employees.Count > 0 && EmployeeFromClient ? Employees[0] : new();
-                }
-
-                // Branches are rebuilt only when Load reports true; otherwise the busy flag is
-                // cleared here.
-                if (load)
-                {
-                    OnPropertyChanged(nameof(ShowBilanEmployee));
-                    OnPropertyChanged(nameof(EmployeeFromClient));
-
-                    if (datas.Branchs is not null)
-                    {
-                        datas.Branchs.Insert(0, new DataModels.BranchGlobal.Branch() { Description = AppResources.BranchsCheckboxes + " (" + datas.Branchs.Count + ")" });
-                        Branchs = new ObservableCollection<DataModels.BranchGlobal.Branch>(datas.Branchs);
-                        SelectedBranch = Branchs.Count > 0 ? Branchs[0] : new();
-                    }
-                }
-                else
-                {
-                    IsBusy = false;
-                }
-
-                AddRemoveKeyValue();
-                var load2 = await Load();
 
                 // If both chart kinds were hidden, both are turned back on so the report is never
                 // shown without charts.
@@ -177,63 +247,42 @@ public partial class DashboardViewModel : BaseViewModel
 
 
                 // errors is never filled in this method, so only the server message branch can
-                // toast.
+                // alert.
                 if (errors.Count > 0)
                 {
-                    await toast.ErrorToast(datas.Message + "\n" + string.Join("\n", errors));
+                    await AlertService.DisplayAlertAsync(TranslateService.Translate("error"), datas.Message + "\n" + string.Join("\n", errors));
                 }
                 else
                 {
-                    if (!string.IsNullOrEmpty(datas.Message))
+                    if (!string.IsNullOrEmpty(datas.Message ?? datas.Error))
                     {
                         if (datas.Success)
                         {
-                            await toast.SuccessToast(datas.Message);
+                            await AlertService.DisplayAlertAsync(TranslateService.Translate("success"), datas.Message);
                         }
                         else
                         {
-                            await toast.ErrorToast(datas.Message);
+                            await AlertService.DisplayAlertAsync(TranslateService.Translate("error"), datas.Message ?? datas.Error);
                         }
                     }
                 }
             }
-            else
-            {
-                IsBusy = false;
-
-                // A null response is treated as having no account, and the account-creation form
-                // is opened.
-                hasAccount = false;
-                OnPropertyChanged(nameof(hasAccount));
-
-                NewAccounts.Clear();
-                await popup.NextPopup(new DynamicFormPopup(this, 13));
-
-            }
         }
         catch (TimeoutException timeout_ex)
         {
-            await toast.ErrorToast(Messages._ThisInstanceHasAlreadyBeenDisposed + " " + Messages._ServerConnectivityCheck);
-            logger.LogError(timeout_ex.Message, timeout_ex.StackTrace);
+            await AlertService.DisplayAlertAsync(TranslateService.Translate("error"), AppResources.ServerConnectivityCheck);
             IsBusy = false;
         }
         catch (Exception ex)
         {
-            await toast.ErrorToast(Messages._AnErrorOccured + "\n" + ex.Message + "\n");
-            logger.LogError(ex.Message, ex.StackTrace);
+            await AlertService.DisplayAlertAsync(TranslateService.Translate("error"), AppResources.AnErrorOccured + "\n" + ex.Message + "\n");
             IsBusy = false;
         }
         finally
         {
-            // Runs on success and on failure, so popups opened by Animate are always hidden.
-            await HideAllPopup();
+            // Runs on success and on failure, so the busy indicator always stops.
+            IsBusy = false;
             GC.Collect();
         }
-    }
-
-    [RelayCommand]
-    async Task SaveAndSend()
-    {
-        await popup.NextPopup(new ProcessSendReceiveExchangeDataFormPopup(this));
     }
 }

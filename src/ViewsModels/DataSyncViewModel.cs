@@ -150,6 +150,7 @@ namespace QUAVERIX.ViewsModels
             {
                 Customers.Add(item.Client);
             }
+            Balance = _transactions.Sum(x => x.Amount) + _customers.Sum(x => x.DailySavingsAmount);
         }
 
         /// <summary>
@@ -179,8 +180,8 @@ namespace QUAVERIX.ViewsModels
             }
 
             // Balance mixes two sources: the summed pending transaction amounts plus each unsynced
-            // customer's DailySavingsAmount. _customers is only filled by LoadCustomersAsync, so
-            // if that has not run yet the customer part is zero.
+            // customer's DailySavingsAmount. LoadCustomersAsync computes it again, whichever load
+            // finishes last.
             Balance = _transactions.Sum(x => x.Amount) + _customers.Sum(x => x.DailySavingsAmount);
         }
 
@@ -254,9 +255,8 @@ namespace QUAVERIX.ViewsModels
                 await _liteService.UpdateDataAfterSyncAsync(response.ResponseData);
                 CurrentOperation = $"Sync Completed! ({msg})";
 
-                // Transactions are reloaded before customers, so Balance is computed with the
-                // customer list from before this sync. The customers that were just synced still
-                // count toward it until the next transaction load.
+                // Transactions are reloaded before customers; the customer load computes Balance
+                // again with the customers still pending.
                 await LoadTransactionsAsync();
                 await LoadCustomersAsync();
             }
@@ -269,10 +269,11 @@ namespace QUAVERIX.ViewsModels
 
         private async Task RemoveTransactionAsync(DisplayTransaction entity)
         {
-            // The item is removed from the bound list before the database delete. It stays in
-            // _transactions, so it is still included in the next sync payload and in Balance until
-            // the transactions are reloaded.
+            // The item is removed from the bound list, the sync payload and Balance before the
+            // database delete.
             Transactions.Remove(entity);
+            _transactions.Remove(entity);
+            Balance -= entity.Amount;
 
             await _repository.DeleteAsync(entity);
         }

@@ -48,6 +48,17 @@ namespace QUAVERIX.ViewsModels
             }
         }
 
+        private decimal _balance;
+        public decimal Balance
+        {
+            get => _balance;
+            set
+            {
+                _balance = value;
+                OnPropertyChanged(nameof(Balance));
+            }
+        }
+
         public Command LoadCommand { get; set; }
         public Command ViewTransferDetails { get; set; }
         public Command CompleteTransfertCommand { get; set; }
@@ -73,9 +84,7 @@ namespace QUAVERIX.ViewsModels
 
         public async Task CompleteTransfer(CashTransfer transfer)
         {
-            // Sets the backing field, so no change notification is raised when work starts; only
-            // the reset in finally notifies bindings.
-            isBusy = true;
+            IsBusy = true;
             try
             {
                 var response = await cashcollectservice.CompleteTransfer(transfer.Id.ToString());
@@ -111,11 +120,13 @@ namespace QUAVERIX.ViewsModels
 
         public async Task GetCashTransfers()
         {
-            // Sets the backing field directly, so no change notification is raised here; only the
-            // reset in finally notifies.
-            isBusy = true;
+            IsBusy = true;
             try
             {
+                // The employee's cash on hand, shown above the list.
+                var balance = await cashcollectservice.Calculate();
+                if (balance.Success)
+                    Balance = balance.ResponseData;
                 var response = await cashcollectservice.GetCashTransferAsync();
                 if (response.Success && response.ResponseData != null)
                 {

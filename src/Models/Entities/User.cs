@@ -1,0 +1,3 @@
+namespace QUAVERIX.Models.Entities;
+
+public class User : Base { }
