@@ -24,6 +24,7 @@ public partial class App : Application
         if (current != null)
             merged.Remove(current);
         merged.Add(french ? new Resource_fr() : new Resource_en());
+        System.Globalization.CultureInfo.CurrentUICulture = new System.Globalization.CultureInfo(french ? "fr" : "en");
     }
 
     public static bool IsFrench => Current?.Resources.MergedDictionaries.Any(d => d is Resource_fr) == true;

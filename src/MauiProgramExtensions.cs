@@ -115,7 +115,8 @@ public static class MauiProgramExtensions
         // area: customers
         services.AddTransient<CustomersListPage>();
         services.AddTransient<CreateCustomerPage>();
-        services.AddTransient<ClientDetailPage>();
+        // One details page over the one ClientDetailViewModel: a second page would also run its switch's lock/unlock.
+        services.AddSingleton<ClientDetailPage>();
         services.AddTransient<EditCustomerPage>();
         services.AddTransient<CreateClientAccountPage>();
         services.AddTransient<CreateContactPage>();

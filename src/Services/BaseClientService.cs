@@ -53,6 +53,9 @@ public abstract class BaseClientService
             }
             catch (JsonException)
             {
+                // A failure's null data can't be read as T: keep its error all the same.
+                var failure = TryRead(text);
+                result = new ApiResponse<T> { Success = false, ErrorCode = failure?.ErrorCode, Error = failure?.Error };
             }
             result ??= new ApiResponse<T>();
             if (!response.IsSuccessStatusCode)
@@ -66,6 +69,18 @@ public abstract class BaseClientService
         catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException)
         {
             return new ApiResponse<T> { Success = false, Error = ex.Message };
+        }
+    }
+
+    static ApiResponse? TryRead(string text)
+    {
+        try
+        {
+            return JsonSerializer.Deserialize<ApiResponse>(text);
+        }
+        catch (JsonException)
+        {
+            return null;
         }
     }
 

@@ -147,10 +147,11 @@ public class CreateEmployeeViewModel : BaseDirectoryViewModel, INotifyPropertyCh
             // The list shown is sorted by DisplayName, but it holds the same items as countries,
             // so the selection found below matches an entry in it.
             Countries = new ObservableCollection<DirectoryItemDto>(countries.OrderBy(c => c.DisplayName));
+            // Announced before the selection: a picker given new items clears its selection.
+            OnPropertyChanged(nameof(Countries));
             var selectedCountryId = user.CountryId;
             // Stays null when the user's CountryId is not among the loaded countries.
             SelectedCountry = countries.FirstOrDefault(x => x.Id == selectedCountryId);
-            OnPropertyChanged(nameof(Countries));
             //roles
             var systemRoles = rts.SystemRoles;
             var userRoles = user.Roles.Select(x => x.Role.Code).ToArray();

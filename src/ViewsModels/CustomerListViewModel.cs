@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using QUAVERIX.Helpers;
 using QUAVERIX.Models;
+using QUAVERIX.Models.Dtos;
 using QUAVERIX.Services;
 using QUAVERIX.Views;
 
@@ -24,10 +25,10 @@ public class CustomerListViewModel : INotifyPropertyChanged
         SyncCommand = new Command(async () => await LoadAsync());
         SearchCommand = new Command(() => Filter(Searchquery1));
         AddCustomerCommand = new Command(async () => await Shell.Current.GoToAsync("CreateCustomerPage"));
-        ViewDetailsCommand = new Command<CustomerDto>(async c => await ViewDetailsAsync(c));
-        DeleteCommand = new Command<CustomerDto>(async c => await DeleteAsync(c));
-        CashCollectCommand = new Command<CustomerDto>(async c => await CashCollectAsync(c));
-        WithdrawalCommand = new Command<CustomerDto>(async c => await WithdrawalAsync(c));
+        ViewDetailsCommand = new Command<ClientDto>(async c => await ViewDetailsAsync(c));
+        DeleteCommand = new Command<ClientDto>(async c => await DeleteAsync(c));
+        CashCollectCommand = new Command<ClientDto>(async c => await CashCollectAsync(c));
+        WithdrawalCommand = new Command<ClientDto>(async c => await WithdrawalAsync(c));
         ActivateCommand = new Command<Guid>(async id => await ActivateAsync(id));
     }
 
@@ -112,14 +113,14 @@ public class CustomerListViewModel : INotifyPropertyChanged
             FilteredCustomers.Add(customer);
     }
 
-    private async Task ViewDetailsAsync(CustomerDto customer)
+    private async Task ViewDetailsAsync(ClientDto customer)
     {
         var vm = ServiceHelper.GetService<ClientDetailViewModel>();
         await vm.BindDetailsData(customer);
         await Shell.Current.GoToAsync("CustomerDetailPage");
     }
 
-    private async Task DeleteAsync(CustomerDto customer)
+    private async Task DeleteAsync(ClientDto customer)
     {
         var response = await _clientService.DeleteClientAsync(customer.Id);
         await AlertService.DisplayAlertAsync(TranslateService.Translate("delete"),
@@ -127,14 +128,14 @@ public class CustomerListViewModel : INotifyPropertyChanged
         await LoadAsync();
     }
 
-    private async Task CashCollectAsync(CustomerDto customer)
+    private async Task CashCollectAsync(ClientDto customer)
     {
         var cashPage = ServiceHelper.GetService<CashCollectPage>();
         cashPage.SetClientData(customer);
         await Shell.Current.Navigation.PushAsync(cashPage);
     }
 
-    private async Task WithdrawalAsync(CustomerDto customer)
+    private async Task WithdrawalAsync(ClientDto customer)
     {
         var vm = ServiceHelper.GetService<CreateWithdrawalViewModel>();
         vm.BindClient(customer);

@@ -7,7 +7,7 @@ namespace QUAVERIX.Api;
 
 public static class ApiServer
 {
-    public const string DefaultUrl = "http://127.0.0.1:5085";
+    public const string DefaultUrl = "http://127.0.0.1:5195";
 
     /// <summary>Starts the server on the URL and returns it running.</summary>
     public static WebApplication Start(string url, string? seedFile = null)

@@ -4,6 +4,8 @@
 using System.Collections.Concurrent;
 using System.Globalization;
 using System.Reflection;
+using System.Reflection.Emit;
+using System.Runtime.CompilerServices;
 using System.Text.Json;
 using Microsoft.Maui.ApplicationModel.DataTransfer;
 using Microsoft.Maui.Media;
@@ -191,23 +193,23 @@ public sealed class HostConnectivity : IConnectivity
     }
 }
 
-/// <summary>FilePicker and MediaPicker: each returns the next file(s) given to the host.</summary>
+/// <summary>FilePicker and MediaPicker: each returns the next file(s) given to the host; none left means cancelled.</summary>
 public sealed class HostPickers(ConcurrentQueue<string> files) : IFilePicker, IMediaPicker
 {
-    private FileResult? Next() => files.TryDequeue(out var path) ? new FileResult(path) : null;
+    private FileResult? Next() => files.TryDequeue(out var path) ? HostFileResult.Create(path) : null;
 
     private List<FileResult> All()
     {
         var list = new List<FileResult>();
         while (files.TryDequeue(out var path))
-            list.Add(new FileResult(path));
+            list.Add(HostFileResult.Create(path));
         return list;
     }
 
     public Task<FileResult?> PickAsync(PickOptions? options = null) => Task.FromResult(Next());
 
     public Task<IEnumerable<FileResult>?> PickMultipleAsync(PickOptions? options = null) =>
-        Task.FromResult<IEnumerable<FileResult>?>(All());
+        Task.FromResult<IEnumerable<FileResult>?>(All() is { Count: > 0 } list ? list : null);
 
     public bool IsCaptureSupported => true;
     public Task<FileResult?> PickPhotoAsync(MediaPickerOptions? options = null) => Task.FromResult(Next());
@@ -216,6 +218,59 @@ public sealed class HostPickers(ConcurrentQueue<string> files) : IFilePicker, IM
     public Task<FileResult?> PickVideoAsync(MediaPickerOptions? options = null) => Task.FromResult(Next());
     public Task<List<FileResult>> PickVideosAsync(MediaPickerOptions? options = null) => Task.FromResult(All());
     public Task<FileResult?> CaptureVideoAsync(MediaPickerOptions? options = null) => Task.FromResult(Next());
+}
+
+/// <summary>
+/// A FileResult that can be read. Essentials' portable build reads files only through the
+/// platform's internal override of FileBase.PlatformOpenReadAsync; this subclass supplies that
+/// override, built once at run time since the member is internal to Essentials.
+/// </summary>
+public static class HostFileResult
+{
+    private static readonly Lazy<Type> ReadableType = new(BuildType);
+
+    public static FileResult Create(string path) =>
+        (FileResult)Activator.CreateInstance(ReadableType.Value, path, ContentTypeOf(path))!;
+
+    public static Task<Stream> Open(string path) => Task.FromResult<Stream>(File.OpenRead(path));
+
+    private static string ContentTypeOf(string path) => Path.GetExtension(path).ToLowerInvariant() switch
+    {
+        ".jpg" or ".jpeg" => "image/jpeg",
+        ".png" => "image/png",
+        ".gif" => "image/gif",
+        ".pdf" => "application/pdf",
+        ".txt" => "text/plain",
+        _ => "application/octet-stream",
+    };
+
+    private static Type BuildType()
+    {
+        var baseType = typeof(FileResult);
+        var target = typeof(FileBase).GetMethod("PlatformOpenReadAsync", BindingFlags.Instance | BindingFlags.NonPublic)!;
+        var asm = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("QUAVERIX.Host.Files"), AssemblyBuilderAccess.Run);
+        asm.SetCustomAttribute(new CustomAttributeBuilder(
+            typeof(IgnoresAccessChecksToAttribute).GetConstructor([typeof(string)])!, [baseType.Assembly.GetName().Name!]));
+        var type = asm.DefineDynamicModule("Files").DefineType("ReadableFileResult", TypeAttributes.Public | TypeAttributes.Sealed, baseType);
+
+        var ctor = type.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, [typeof(string), typeof(string)]);
+        var il = ctor.GetILGenerator();
+        il.Emit(OpCodes.Ldarg_0);
+        il.Emit(OpCodes.Ldarg_1);
+        il.Emit(OpCodes.Ldarg_2);
+        il.Emit(OpCodes.Call, baseType.GetConstructor([typeof(string), typeof(string)])!);
+        il.Emit(OpCodes.Ret);
+
+        var open = type.DefineMethod(target.Name, MethodAttributes.Assembly | MethodAttributes.Virtual | MethodAttributes.HideBySig,
+            typeof(Task<Stream>), Type.EmptyTypes);
+        il = open.GetILGenerator();
+        il.Emit(OpCodes.Ldarg_0);
+        il.Emit(OpCodes.Call, typeof(FileBase).GetProperty(nameof(FileBase.FullPath))!.GetMethod!);
+        il.Emit(OpCodes.Call, typeof(HostFileResult).GetMethod(nameof(Open))!);
+        il.Emit(OpCodes.Ret);
+        type.DefineMethodOverride(open, target);
+        return type.CreateType();
+    }
 }
 
 /// <summary>Share: records and prints what the app shares.</summary>

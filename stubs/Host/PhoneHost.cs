@@ -5,6 +5,7 @@
 // keyed alert delegates, and, since headless Shell creates no tab content, creates the current
 // ShellContent's page and raises its appearing, as the phone's Shell renderer would.
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Dispatching;
@@ -23,6 +24,9 @@ public sealed class PhoneHost
     private readonly MauiContext _context;
     private Shell? _shell;
     private Page? _shellContentPage;
+    private bool _showing, _showAgain;
+    private int _appearings;
+    private readonly ConditionalWeakTable<Page, StrongBox<int>> _lastAppearing = new();
 
     private PhoneHost(string dataDir, TextWriter output)
     {
@@ -31,6 +35,7 @@ public sealed class PhoneHost
         Directory.CreateDirectory(DataDir);
 
         DispatcherProvider.SetCurrent(new HostDispatcherProvider());
+        DependencyService.RegisterSingleton<Microsoft.Maui.Controls.Internals.IFontNamedSizeService>(new HostFontNamedSizes());
         Devices = new HostDevices(DataDir, Log);
         Devices.Install();
         ResetAppStatics();
@@ -140,6 +145,7 @@ public sealed class PhoneHost
     private void OnPageAppearing(object? sender, Page page)
     {
         Attach(page);
+        _lastAppearing.AddOrUpdate(page, new StrongBox<int>(Interlocked.Increment(ref _appearings)));
         lock (_gate)
             _pagesShown.Add(page.GetType().Name);
         Log("[page] " + page.GetType().Name);
@@ -175,12 +181,39 @@ public sealed class PhoneHost
             ShowShellContent();
     }
 
-    // What the phone's Shell renderer does: build the current tab's page and show it.
+    // What the phone's Shell renderer does: build the current tab's page and show it. Creating
+    // it may already make MAUI raise its appearing (and the page may navigate from there), so
+    // appearing is raised here only if it did not happen meanwhile; nested calls are re-run after.
     private void ShowShellContent()
+    {
+        if (_showing)
+        {
+            _showAgain = true;
+            return;
+        }
+        _showing = true;
+        try
+        {
+            for (var i = 0; i < 5; i++)
+            {
+                _showAgain = false;
+                ShowShellContentOnce();
+                if (!_showAgain)
+                    break;
+            }
+        }
+        finally
+        {
+            _showing = false;
+        }
+    }
+
+    private void ShowShellContentOnce()
     {
         var content = _shell?.CurrentItem?.CurrentItem?.CurrentItem;
         if (content == null)
             return;
+        var mark = _appearings;
         var page = ((IShellContentController)content).GetOrCreateContent();
         Attach(page);
         if (page == _shellContentPage)
@@ -188,7 +221,8 @@ public sealed class PhoneHost
         if (_shellContentPage != null)
             ((IPageController)_shellContentPage).SendDisappearing();
         _shellContentPage = page;
-        ((IPageController)page).SendAppearing();
+        if (!(_lastAppearing.TryGetValue(page, out var seq) && seq.Value > mark))
+            ((IPageController)page).SendAppearing();
     }
 
     private Task<bool> OnAlert(Page page, AlertArguments a)

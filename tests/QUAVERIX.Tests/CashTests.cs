@@ -38,8 +38,11 @@ public class CashTests(AppFixture app)
                 await ServiceHelper.GetService<AppShellViewModel>().LogOutAsync();
             var login = (LoginViewModel)(await app.WaitForPage<LoginPage>()).BindingContext;
             (login.Login, login.Password) = (user, Passwords[user]);
+            var shell = app.Host.Shell;
             login.LoginCommand.Execute(null);
-            await app.WaitUntil(() => RuntimeStorage.Instance().CurrentUser?.UserName == user && app.CurrentPage is not LoginPage, "sign-in");
+            // Signed in once the shell rebuilt for the user shows its first tab.
+            await app.WaitUntil(() => app.Host.Shell is { } s && s != shell && s.CurrentPage is CustomersListPage { Handler: not null }
+                && app.Host.Window.Navigation.ModalStack.Count == 0, "sign-in");
         }
         var nav = Shell.Current.Navigation;
         while (nav.ModalStack.Count > 0)
@@ -153,19 +156,19 @@ public class CashTests(AppFixture app)
     [Fact]
     public async Task C5_SupervisorConfirmsADeposit()
     {
-        var deposit = await PaidInDepositAsync(1200);
+        var deposit = await PaidInDepositAsync(1200); // with the agent's other open collections
         await SignInAsync("supervisor");
         var supervisorId = Store.FindUser("supervisor")!.Dto.Id;
         var before = Store.CashOnHand(supervisorId);
         var calculator = await CalculatorAsync();
-        Assert.Equal("True", calculator.IsAuthorized);
+        await app.WaitUntil(() => calculator.IsAuthorized == "True", "treasury and transfers to be offered");
         calculator.TreasuryCommand.Execute(null);
         var vm = (TresorerieViewModel)(await app.WaitForPage<TresoreriePage>()).BindingContext;
         await app.WaitUntil(() => vm.CashTransactions.Any(d => d.Id == deposit.Id), "the deposit");
         Assert.True(vm.IsConfirmVisible);
         vm.ConfirmDepositCommand.Execute(vm.CashTransactions.First(d => d.Id == deposit.Id));
         await app.WaitUntil(() => vm.CashTransactions.Any(d => d.Id == deposit.Id && d.State == "Completed"), "the confirmed deposit");
-        Assert.Equal(before + 1200, Store.CashOnHand(supervisorId));
+        Assert.Equal(before + deposit.Amount, Store.CashOnHand(supervisorId));
     }
 
     [Fact]
@@ -182,13 +185,13 @@ public class CashTests(AppFixture app)
         var transfer = vm.CashTransfers.First(t => t.Description == $"Deposit {deposit.Reference}");
         vm.ViewTransferDetails.Execute(transfer);
         var details = (TransferDetailViewModel)(await app.WaitForPage<TransferDetailPage>()).BindingContext;
-        Assert.Equal("800", details.Amount);
+        Assert.Equal($"{deposit.Amount:N0}", details.Amount);
         await Shell.Current.Navigation.PopAsync();
 
         var safe = Store.OrganizationAccounts[0].Balance;
         vm.CompleteTransfertCommand.Execute(transfer);
         await app.WaitUntil(() => vm.CashTransfers.Any(t => t.Id == transfer.Id && t.State == "Completed"), "the completed transfer");
-        Assert.Equal(safe + 800, Store.OrganizationAccounts[0].Balance);
+        Assert.Equal(safe + deposit.Amount, Store.OrganizationAccounts[0].Balance);
         Assert.False((await ServiceHelper.GetService<CashCollectService>().CompleteTransfer(transfer.Id.ToString())).Success);
     }
 
@@ -250,7 +253,7 @@ public class CashTests(AppFixture app)
         (vm.TransactionId, vm.SelectedAccount) = (deposit.Reference, vm.Accounts[1]);
         vm.ConfirmCommand.Execute(null);
         Assert.Equal(TranslateService.Translate("success"), await AlertAsync());
-        Assert.Equal(bank + 600, Store.OrganizationAccounts[1].Balance);
+        Assert.Equal(bank + deposit.Amount, Store.OrganizationAccounts[1].Balance);
         lock (Store.Gate) Assert.Equal("Completed", Store.Deposits.Single(d => d.Id == deposit.Id).State);
     }
 
@@ -280,7 +283,7 @@ public class CashTests(AppFixture app)
         await app.WaitUntil(() => create.ClientAccounts.Any(), "the accounts");
         (create.SelectedAccount, create.Amount) = (create.ClientAccounts[0], "800");
         create.CreateWithdrawalRequestCommand.Execute(null);
-        await app.WaitUntil(() => Store.Reserved(accountId) == 800, "the first request");
+        await app.WaitUntil(() => Store.Reserved(accountId) == 800 && app.CurrentPage is not CreateWithdrawalPage, "the first request");
         await Shell.Current.Navigation.PushModalAsync(new CreateWithdrawalPage(create));
         (create.SelectedAccount, create.Amount) = (create.ClientAccounts[0], "300");
         var seen = app.Alerts.Count;

@@ -94,6 +94,20 @@ public class CustomerTests(AppFixture app)
     }
 
     [Fact]
+    public async Task B1_CollectAndWithdrawalOpenTheirPages()
+    {
+        var client = Seed(Unique("Cleo"));
+        client.State = "Active";
+        var list = await OpenListAsync();
+        var customer = await FindInListAsync(list, client.Id);
+        list.CashCollectCommand.Execute(customer);
+        await app.WaitForPage<CashCollectPage>();
+        await Shell.Current.Navigation.PopAsync();
+        list.WithdrawalCommand.Execute(customer);
+        await app.WaitForPage<CreateWithdrawalPage>();
+    }
+
+    [Fact]
     public async Task B1_DeleteRemovesCustomer()
     {
         var client = Seed(Unique("Otto"));
@@ -141,9 +155,10 @@ public class CustomerTests(AppFixture app)
         var vm = await OpenDetailsAsync(client.Id);
         Assert.Equal((client.ClientNo, client.FirstName, "Created"), (vm.ClientNo, vm.FirstName, vm.Status));
 
-        vm.IsActivated = true;
+        var toggle = app.CurrentPage!.GetVisualTreeDescendants().OfType<Switch>().Single();
+        toggle.IsToggled = true;
         await app.WaitUntil(() => vm.Status == "Active", "the state Active");
-        vm.IsActivated = false;
+        toggle.IsToggled = false;
         await app.WaitUntil(() => vm.Status == "Locked", "the state Locked");
         Assert.Equal("Locked", Store.FindClient(client.Id)!.State);
     }

@@ -36,10 +36,13 @@ public class EmployeeTests(AppFixture app)
         {
             if (RuntimeStorage.Instance().CurrentUser != null)
                 await ServiceHelper.GetService<AppShellViewModel>().LogOutAsync();
-            var vm = (LoginViewModel)(await app.WaitForPage<LoginPage>()).BindingContext;
+            LoginPage page = null;
+            await app.WaitUntil(() => (page = app.CurrentPage as LoginPage) != null, "the sign-in page");
+            var vm = (LoginViewModel)page.BindingContext;
             (vm.Login, vm.Password) = (login, password);
             vm.LoginCommand.Execute(null);
-            await app.WaitUntil(() => RuntimeStorage.Instance().CurrentUser?.UserName == login && app.CurrentPage is not LoginPage, "sign-in as " + login);
+            await app.WaitUntil(() => !vm.IsBusy && RuntimeStorage.Instance().CurrentUser?.UserName == login
+                && app.CurrentPage is not (null or LoginPage), "sign-in as " + login);
         }
         var nav = Shell.Current.Navigation;
         while (nav.ModalStack.Count > 0)
