@@ -3,7 +3,7 @@ namespace QUAVERIX.Views
     public partial class ActivationPage : ContentPage
     {
         /// <summary>
-        /// Code-behind only loads the XAML; bindings like IsBusy resolve against BindingContext.
+        /// Code-behind loads the XAML; bindings like IsBusy resolve against BindingContext, the page itself.
         /// </summary>
         public ActivationPage()
         {

@@ -92,6 +92,7 @@ namespace QUAVERIX.ViewsModels
                 if (meta.Success && meta.ResponseData != null)
                 {
                     storage.SetMetaData(meta.ResponseData);
+                    await ServiceHelper.GetService<ISqlLiteSyncMetaDataService>().SaveMetaDataAsync(meta.ResponseData);
                 }
 
                 Password = "";

@@ -59,8 +59,9 @@ public sealed class AppFixture : IDisposable
     /// <summary>Waits until the page the user sees is a <typeparamref name="T"/> and returns it.</summary>
     public async Task<T> WaitForPage<T>(TimeSpan? timeout = null) where T : Page
     {
-        await WaitUntil(() => CurrentPage is T, $"{typeof(T).Name} to be shown (showing {CurrentPage?.GetType().Name})", timeout);
-        return (T)CurrentPage!;
+        T? page = null;
+        await WaitUntil(() => (page = CurrentPage as T) != null, $"{typeof(T).Name} to be shown (showing {CurrentPage?.GetType().Name})", timeout);
+        return page!;
     }
 
     /// <summary>A <typeparamref name="T"/> the app shows or keeps in its stacks (modal, pushed, tabs), or null.</summary>

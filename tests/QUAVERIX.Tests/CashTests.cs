@@ -41,7 +41,7 @@ public class CashTests(AppFixture app)
             var shell = app.Host.Shell;
             login.LoginCommand.Execute(null);
             // Signed in once the shell rebuilt for the user shows its first tab.
-            await app.WaitUntil(() => app.Host.Shell is { } s && s != shell && s.CurrentPage is CustomersListPage { Handler: not null }
+            await Until(() => app.Host.Shell is { } s && s != shell && s.CurrentPage is CustomersListPage { Handler: not null }
                 && app.Host.Window.Navigation.ModalStack.Count == 0, "sign-in");
         }
         var nav = Shell.Current.Navigation;
@@ -58,6 +58,10 @@ public class CashTests(AppFixture app)
         return (CalculatorViewModel)(await app.WaitForPage<CalculatorPage>()).BindingContext;
     }
 
+    /// <summary>Polls a condition over lists the app may be refilling meanwhile.</summary>
+    Task Until(Func<bool> condition, string what) =>
+        app.WaitUntil(() => { try { return condition(); } catch (InvalidOperationException) { return false; } }, what);
+
     async Task<string> AlertAsync(int seen = 0) => (await app.WaitForAlert(seen)).Message;
 
     /// <summary>Opens the collect page for the customer, as the list's cash-collect action does, and collects each amount.</summary>
@@ -67,7 +71,7 @@ public class CashTests(AppFixture app)
         page.SetClientData(client);
         await Shell.Current.Navigation.PushAsync(page);
         var vm = (CashCollectViewModel)(await app.WaitForPage<CashCollectPage>()).BindingContext;
-        await app.WaitUntil(() => vm.ClientAccounts.Any(), "the accounts");
+        await Until(() => vm.ClientAccounts.Any(), "the accounts");
         foreach (var amount in amounts)
         {
             vm.SelectedAccount = vm.ClientAccounts.First(a => a.Id == accountId);
@@ -98,7 +102,7 @@ public class CashTests(AppFixture app)
         var vm = await CollectAsync(client, accountId, "1500", "2500");
         Assert.Equal(TranslateService.Translate("success"), app.Alerts[^1].Message);
         Assert.Equal(4000, Store.FindAccount(accountId)!.Balance);
-        await app.WaitUntil(() => vm.SelectedAccount?.Balance == 4000, "the account balance to follow");
+        await Until(() => vm.SelectedAccount?.Balance == 4000, "the account balance to follow");
     }
 
     [Fact]
@@ -109,7 +113,7 @@ public class CashTests(AppFixture app)
         var collect = await CollectAsync(client, accountId, "300", "400");
         collect.TransactionsCommand.Execute(null);
         var vm = (TransactionsViewModel)(await app.WaitForPage<TransactionsPage>()).BindingContext;
-        await app.WaitUntil(() => vm.MyTransactions.Count(t => t.Client?.Id == client.Id) == 2, "both collections");
+        await Until(() => vm.MyTransactions.Count(t => t.Client?.Id == client.Id) == 2, "both collections");
         var mine = vm.MyTransactions.Where(t => t.Client?.Id == client.Id).Select(t => t.Amount).ToList();
         Assert.Equal([400m, 300m], mine);
         Assert.Equal(vm.MyTransactions.Sum(t => t.Amount), vm.Balance);
@@ -137,19 +141,19 @@ public class CashTests(AppFixture app)
         var calculator = await CalculatorAsync();
         calculator.ReportCommand.Execute(null);
         var preview = (PreviewReportViewModel)(await app.WaitForPage<ReportPage>()).BindingContext;
-        await app.WaitUntil(() => preview.CanCreateReport, "the preview");
+        await Until(() => preview.CanCreateReport, "the preview");
         Assert.Contains(preview.CurrentReport.Transactions, t => t.Client?.Id == client.Id && t.Amount == 900);
         preview.CreateReportCommand.Execute(null);
-        await app.WaitUntil(() => preview.ShowFlow, "the created report");
+        await Until(() => preview.ShowFlow, "the created report");
         var reportId = preview.CurrentReport.ReportId;
         Assert.False(preview.CanCreateReport);
 
         await Shell.Current.Navigation.PopToRootAsync();
         calculator.ReportsCommand.Execute(null);
         var reports = (MyTodayReportsViewModel)(await app.WaitForPage<MyTodayReportsPage>()).BindingContext;
-        await app.WaitUntil(() => reports.MyReports.Any(r => r.ReportId == reportId && r.State == "Created"), "the report");
+        await Until(() => reports.MyReports.Any(r => r.ReportId == reportId && r.State == "Created"), "the report");
         reports.PayCommand.Execute(reportId);
-        await app.WaitUntil(() => reports.MyReports.Any(r => r.ReportId == reportId && r.State == "Pending"), "the report paid in");
+        await Until(() => reports.MyReports.Any(r => r.ReportId == reportId && r.State == "Pending"), "the report paid in");
         lock (Store.Gate) Assert.Contains(Store.Deposits, d => d.ReportId == reportId && d.State == "Pending");
     }
 
@@ -161,13 +165,13 @@ public class CashTests(AppFixture app)
         var supervisorId = Store.FindUser("supervisor")!.Dto.Id;
         var before = Store.CashOnHand(supervisorId);
         var calculator = await CalculatorAsync();
-        await app.WaitUntil(() => calculator.IsAuthorized == "True", "treasury and transfers to be offered");
+        await Until(() => calculator.IsAuthorized == "True", "treasury and transfers to be offered");
         calculator.TreasuryCommand.Execute(null);
         var vm = (TresorerieViewModel)(await app.WaitForPage<TresoreriePage>()).BindingContext;
-        await app.WaitUntil(() => vm.CashTransactions.Any(d => d.Id == deposit.Id), "the deposit");
+        await Until(() => vm.CashTransactions.Any(d => d.Id == deposit.Id), "the deposit");
         Assert.True(vm.IsConfirmVisible);
         vm.ConfirmDepositCommand.Execute(vm.CashTransactions.First(d => d.Id == deposit.Id));
-        await app.WaitUntil(() => vm.CashTransactions.Any(d => d.Id == deposit.Id && d.State == "Completed"), "the confirmed deposit");
+        await Until(() => vm.CashTransactions.Any(d => d.Id == deposit.Id && d.State == "Completed"), "the confirmed deposit");
         Assert.Equal(before + deposit.Amount, Store.CashOnHand(supervisorId));
     }
 
@@ -180,7 +184,7 @@ public class CashTests(AppFixture app)
         var calculator = await CalculatorAsync();
         calculator.TransferCommand.Execute(null);
         var vm = (TransfertListViewModel)(await app.WaitForPage<TransfertListPage>()).BindingContext;
-        await app.WaitUntil(() => vm.CashTransfers.Any(t => t.Description == $"Deposit {deposit.Reference}"), "the transfer");
+        await Until(() => vm.CashTransfers.Any(t => t.Description == $"Deposit {deposit.Reference}"), "the transfer");
         Assert.Equal(Store.CashOnHand(Store.FindUser("supervisor")!.Dto.Id), vm.Balance);
         var transfer = vm.CashTransfers.First(t => t.Description == $"Deposit {deposit.Reference}");
         vm.ViewTransferDetails.Execute(transfer);
@@ -190,7 +194,7 @@ public class CashTests(AppFixture app)
 
         var safe = Store.OrganizationAccounts[0].Balance;
         vm.CompleteTransfertCommand.Execute(transfer);
-        await app.WaitUntil(() => vm.CashTransfers.Any(t => t.Id == transfer.Id && t.State == "Completed"), "the completed transfer");
+        await Until(() => vm.CashTransfers.Any(t => t.Id == transfer.Id && t.State == "Completed"), "the completed transfer");
         Assert.Equal(safe + deposit.Amount, Store.OrganizationAccounts[0].Balance);
         Assert.False((await ServiceHelper.GetService<CashCollectService>().CompleteTransfer(transfer.Id.ToString())).Success);
     }
@@ -201,14 +205,14 @@ public class CashTests(AppFixture app)
         await SignInAsync(user);
         (await CalculatorAsync()).WithdrawalsCommand.Execute(null);
         var vm = (WithdrawalsListViewModel)(await app.WaitForPage<WithdrawalsListPage>()).BindingContext;
-        await app.WaitUntil(() => vm.WithdrawalsList.Any(w => w.Id == withdrawalId) && vm.Accounts.Any(), "the withdrawal");
+        await Until(() => vm.WithdrawalsList.Any(w => w.Id == withdrawalId) && vm.Accounts.Any(), "the withdrawal");
         return vm;
     }
 
     async Task StepAsync(WithdrawalsListViewModel vm, Guid id, Command command, object parameter, string state)
     {
         command.Execute(parameter);
-        await app.WaitUntil(() => vm.WithdrawalsList.Any(w => w.Id == id && w.State == state), state);
+        await Until(() => vm.WithdrawalsList.Any(w => w.Id == id && w.State == state), state);
     }
 
     [Fact]
@@ -220,10 +224,10 @@ public class CashTests(AppFixture app)
         var create = ServiceHelper.GetService<CreateWithdrawalViewModel>();
         create.BindClient(client);
         await Shell.Current.Navigation.PushModalAsync(new CreateWithdrawalPage(create));
-        await app.WaitUntil(() => create.ClientAccounts.Any(), "the accounts");
+        await Until(() => create.ClientAccounts.Any(), "the accounts");
         (create.SelectedAccount, create.Amount) = (create.ClientAccounts[0], "2000");
         create.CreateWithdrawalRequestCommand.Execute(null);
-        await app.WaitUntil(() => Store.Reserved(accountId) == 2000, "the reserved amount");
+        await Until(() => Store.Reserved(accountId) == 2000 && app.CurrentPage is not CreateWithdrawalPage, "the request");
         Guid id;
         lock (Store.Gate) id = Store.Withdrawals.Single(w => w.AccountId == accountId).Id;
 
@@ -248,7 +252,7 @@ public class CashTests(AppFixture app)
         await SignInAsync("supervisor");
         await Shell.Current.Navigation.PushModalAsync(ServiceHelper.GetService<ConfirmTransactionPage>());
         var vm = (ConfirmTransactionViewModel)(await app.WaitForPage<ConfirmTransactionPage>()).BindingContext;
-        await app.WaitUntil(() => vm.Accounts.Count == 2, "the organization accounts");
+        await Until(() => vm.Accounts.Count == 2, "the organization accounts");
         var bank = Store.OrganizationAccounts[1].Balance;
         (vm.TransactionId, vm.SelectedAccount) = (deposit.Reference, vm.Accounts[1]);
         vm.ConfirmCommand.Execute(null);
@@ -280,10 +284,10 @@ public class CashTests(AppFixture app)
         var create = ServiceHelper.GetService<CreateWithdrawalViewModel>();
         create.BindClient(client);
         await Shell.Current.Navigation.PushModalAsync(new CreateWithdrawalPage(create));
-        await app.WaitUntil(() => create.ClientAccounts.Any(), "the accounts");
+        await Until(() => create.ClientAccounts.Any(), "the accounts");
         (create.SelectedAccount, create.Amount) = (create.ClientAccounts[0], "800");
         create.CreateWithdrawalRequestCommand.Execute(null);
-        await app.WaitUntil(() => Store.Reserved(accountId) == 800 && app.CurrentPage is not CreateWithdrawalPage, "the first request");
+        await Until(() => Store.Reserved(accountId) == 800 && app.CurrentPage is not CreateWithdrawalPage, "the first request");
         await Shell.Current.Navigation.PushModalAsync(new CreateWithdrawalPage(create));
         (create.SelectedAccount, create.Amount) = (create.ClientAccounts[0], "300");
         var seen = app.Alerts.Count;

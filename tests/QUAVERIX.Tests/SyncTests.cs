@@ -67,10 +67,15 @@ public class SyncTests(AppFixture app)
         return await app.WaitForPage<T>();
     }
 
-    async Task<DataSyncViewModel> OpenSyncAsync(int customers, int transactions)
+    /// <summary>Polls a condition on the app's lists, which its loads may be refilling meanwhile.</summary>
+    Task WaitUntil(Func<bool> condition, string what) =>
+        app.WaitUntil(() => { try { return condition(); } catch (InvalidOperationException) { return false; } }, what);
+
+    /// <summary>Shows the DataSync tab and waits for its pending lists: the customers and one collection.</summary>
+    async Task<DataSyncViewModel> OpenSyncAsync(int customers, int amount)
     {
         var vm = (DataSyncViewModel)(await OpenTabAsync<DataSyncPage>("DataSync")).BindingContext;
-        await app.WaitUntil(() => vm.Customers.Count == customers && vm.Transactions.Count == transactions && vm.SelectedCurrency != null, "the pending lists");
+        await WaitUntil(() => vm.Customers.Count == customers && vm.Transactions.SingleOrDefault()?.Amount == amount && vm.SelectedCurrency != null, "the pending lists");
         return vm;
     }
 
@@ -80,9 +85,9 @@ public class SyncTests(AppFixture app)
         var account = SeedAccount();
         await SignInAsync();
         var list = (CustomerListViewModel)(await OpenTabAsync<CustomersListPage>("Customers")).BindingContext;
-        list.SyncCommand.Execute(null);
-        await app.WaitUntil(() => list.FilteredCustomers.Any(c => c.Id == account.ClientId), "the customer in the list");
-        list.CashCollectCommand.Execute(list.FilteredCustomers.First(c => c.Id == account.ClientId));
+        object customer = null;
+        await WaitUntil(() => (customer = list.FilteredCustomers.FirstOrDefault(c => c.Id == account.ClientId)) != null, "the customer in the list");
+        list.CashCollectCommand.Execute(customer);
         var collect = (CashCollectViewModel)(await app.WaitForPage<CashCollectPage>()).BindingContext;
         await app.WaitUntil(() => collect.ClientAccounts.Count == 1, "the accounts");
 
@@ -99,7 +104,7 @@ public class SyncTests(AppFixture app)
         create.CreateCommand.Execute(null);
         Assert.Equal(TranslateService.Translate("success"), (await app.WaitForAlert(1)).Message);
 
-        var vm = await OpenSyncAsync(1, 1);
+        var vm = await OpenSyncAsync(1, 1500);
         Assert.Equal(name, vm.Customers[0].FirstName);
         Assert.Equal((1500, "Pending"), (vm.Transactions[0].Amount, vm.Transactions[0].State));
         await app.WaitUntil(() => vm.Balance == 4000m, "the total");
@@ -115,7 +120,7 @@ public class SyncTests(AppFixture app)
         await Local.SaveCustomerAsync(new CreateClientModel { FirstName = name, LastName = "Ndi", Phone = "677555222", CountryId = Cameroon, DailySavingsAmount = 2000 });
         await Local.SaveTransactionAsync(new CreateCollectTransactionModel(account.ClientId, account.Id, 1200));
 
-        var vm = await OpenSyncAsync(1, 1);
+        var vm = await OpenSyncAsync(1, 1200);
         vm.SyncDataCommand.Execute(null);
         await app.WaitUntil(() => vm.CurrentOperation == "Sync Completed! ()" && vm.Customers.Count == 0 && vm.Transactions.Count == 0, "the synced lists");
 
@@ -132,7 +137,7 @@ public class SyncTests(AppFixture app)
         await SignInAsync();
         await Local.SaveTransactionAsync(new CreateCollectTransactionModel(account.ClientId, Guid.NewGuid(), 700));
 
-        var vm = await OpenSyncAsync(0, 1);
+        var vm = await OpenSyncAsync(0, 700);
         vm.SyncDataCommand.Execute(null);
         await app.WaitUntil(() => vm.CurrentOperation?.StartsWith("Sync Completed!") == true, "the sync");
 
@@ -147,12 +152,14 @@ public class SyncTests(AppFixture app)
         var account = SeedAccount();
         await SignInAsync();
         await Local.SaveTransactionAsync(new CreateCollectTransactionModel(account.ClientId, account.Id, 900));
-        var vm = await OpenSyncAsync(0, 1);
+        var vm = await OpenSyncAsync(0, 900);
 
         vm.RemoveTransactionCommand.Execute(vm.Transactions[0]);
 
-        await app.WaitUntil(() => !Local.GetPendingSyncTransactionAsync().Result.Any(), "the row deleted");
-        Assert.Empty(vm.Transactions);
+        await app.WaitUntil(() => vm.Transactions.Count == 0, "the collection gone from the list");
+        for (var i = 0; i < 100 && (await Local.GetPendingSyncTransactionAsync()).Any(); i++)
+            await Task.Delay(50);
+        Assert.Empty(await Local.GetPendingSyncTransactionAsync());
         Assert.Equal(0m, vm.Balance);
     }
 
