@@ -83,8 +83,8 @@ namespace QUAVERIX.ViewsModels
         /// <summary>Reloads the client's accounts, so their balances follow each collection.</summary>
         public async Task LoadAccountsAsync()
         {
-            var selectedId = SelectedAccount?.Id;
             var response = await _clientAccountService.GetClientAccounts(CurrentClient.Id);
+            var selectedId = SelectedAccount?.Id;
             ClientAccounts = new ObservableCollection<ClientAccountDto>(response.ResponseData?.Accounts ?? new());
             SelectedAccount = ClientAccounts.FirstOrDefault(x => x.Id == selectedId);
         }

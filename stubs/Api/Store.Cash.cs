@@ -78,11 +78,7 @@ public partial class Store
     public List<StoredTransfer> Transfers { get; } = new();
     public List<StoredWithdrawal> Withdrawals { get; } = new();
     /// <summary>The organization's own accounts; the first is the cash safe that transfers fill.</summary>
-    public List<OrganizationAccount> OrganizationAccounts { get; } =
-    [
-        new() { Id = Guid.Parse("80000000-0000-0000-0000-000000000001"), DisplayName = "Cash safe" },
-        new() { Id = Guid.Parse("80000000-0000-0000-0000-000000000002"), DisplayName = "Bank account" }
-    ];
+    public List<OrganizationAccount> OrganizationAccounts { get; } = new();
     int _lastReference = 100000;
 
     public static bool HasRole(StoredUser user, params string[] codes) => user.Dto.Roles.Any(r => codes.Contains(r.Role.Code));

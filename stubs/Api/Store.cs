@@ -34,6 +34,8 @@ public partial class Store
     {
         DirectoryItems.AddRange(root.GetProperty("directory_items").Deserialize<List<DirectoryItemDto>>()!);
         Roles.AddRange(root.GetProperty("roles").Deserialize<List<LookupDetailsDto>>()!);
+        foreach (var a in root.GetProperty("organization_accounts").EnumerateArray())
+            OrganizationAccounts.Add(new OrganizationAccount { Id = a.GetProperty("id").GetGuid(), DisplayName = a.GetProperty("name").GetString()! });
         foreach (var b in root.GetProperty("branches").EnumerateArray())
             Branches.Add(new Branch { Id = b.GetProperty("id").GetGuid(), Name = b.GetProperty("name").GetString()! });
         foreach (var u in root.GetProperty("users").EnumerateArray())

@@ -58,9 +58,13 @@ public class CashTests(AppFixture app)
         return (CalculatorViewModel)(await app.WaitForPage<CalculatorPage>()).BindingContext;
     }
 
-    /// <summary>Polls a condition over lists the app may be refilling meanwhile.</summary>
-    Task Until(Func<bool> condition, string what) =>
-        app.WaitUntil(() => { try { return condition(); } catch (InvalidOperationException) { return false; } }, what);
+    /// <summary>Polls a condition over lists the app may be refilling meanwhile, then lets the
+    /// app's bindings settle before the test types or taps (the app runs on other threads).</summary>
+    async Task Until(Func<bool> condition, string what)
+    {
+        await app.WaitUntil(() => { try { return condition(); } catch (InvalidOperationException) { return false; } }, what);
+        await Task.Delay(50);
+    }
 
     async Task<string> AlertAsync(int seen = 0) => (await app.WaitForAlert(seen)).Message;
 
@@ -288,7 +292,9 @@ public class CashTests(AppFixture app)
         (create.SelectedAccount, create.Amount) = (create.ClientAccounts[0], "800");
         create.CreateWithdrawalRequestCommand.Execute(null);
         await Until(() => Store.Reserved(accountId) == 800 && app.CurrentPage is not CreateWithdrawalPage, "the first request");
+        var accounts = create.ClientAccounts;
         await Shell.Current.Navigation.PushModalAsync(new CreateWithdrawalPage(create));
+        await Until(() => create.ClientAccounts != accounts, "the accounts again");
         (create.SelectedAccount, create.Amount) = (create.ClientAccounts[0], "300");
         var seen = app.Alerts.Count;
         create.CreateWithdrawalRequestCommand.Execute(null);
