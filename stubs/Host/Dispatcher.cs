@@ -61,3 +61,58 @@ public sealed class HostTimer : IDispatcherTimer
         Tick?.Invoke(this, EventArgs.Empty);
     }
 }
+
+/// <summary>
+/// The phone's main thread: what is posted to it runs there one item at a time, in order, so an
+/// await begun on it comes back to it, as on a phone's UI thread.
+/// </summary>
+public sealed class MainThreadContext : SynchronizationContext
+{
+    public static readonly MainThreadContext Instance = new();
+
+    private readonly System.Collections.Concurrent.BlockingCollection<(SendOrPostCallback Callback, object? State)> _queue = new();
+    private readonly Thread _thread;
+
+    private MainThreadContext()
+    {
+        _thread = new Thread(Run) { IsBackground = true, Name = "main" };
+        _thread.Start();
+    }
+
+    private void Run()
+    {
+        SetSynchronizationContext(this);
+        foreach (var (callback, state) in _queue.GetConsumingEnumerable())
+        {
+            try
+            {
+                callback(state);
+            }
+            catch (Exception e)
+            {
+                // On a phone an exception escaping to the main loop ends the app; here it is printed.
+                Console.Error.WriteLine("[main] " + e);
+            }
+        }
+    }
+
+    public override void Post(SendOrPostCallback d, object? state) => _queue.Add((d, state));
+
+    public override void Send(SendOrPostCallback d, object? state)
+    {
+        if (Thread.CurrentThread == _thread)
+        {
+            d(state);
+            return;
+        }
+        var done = new TaskCompletionSource();
+        Post(_ =>
+        {
+            try { d(state); done.SetResult(); }
+            catch (Exception e) { done.SetException(e); }
+        }, null);
+        done.Task.GetAwaiter().GetResult();
+    }
+
+    public override SynchronizationContext CreateCopy() => this;
+}

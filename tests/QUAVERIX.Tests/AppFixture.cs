@@ -4,6 +4,9 @@
 extern alias api;
 using System.Text.Json;
 using Microsoft.AspNetCore.Builder;
+using QUAVERIX.Helpers;
+using QUAVERIX.Views;
+using QUAVERIX.ViewsModels;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -34,6 +37,16 @@ public sealed class AppFixture : IDisposable
     /// <summary>The running app; replaced by <see cref="Restart"/>, so read it anew each time.</summary>
     public PhoneHost Host { get; private set; }
 
+    /// <summary>
+    /// Runs the calling test on the phone's main thread from its first await on, so that the
+    /// app's work and the test's taps and reads take turns there as on a phone.
+    /// </summary>
+    public bool UseMainThread()
+    {
+        SynchronizationContext.SetSynchronizationContext(MainThreadContext.Instance);
+        return true;
+    }
+
     /// <summary>The page the user sees now (top modal, else the Shell's current page).</summary>
     public Page? CurrentPage => Host.CurrentPage;
 
@@ -48,7 +61,13 @@ public sealed class AppFixture : IDisposable
     public async Task WaitUntil(Func<bool> condition, string? what = null, TimeSpan? timeout = null)
     {
         var end = DateTime.UtcNow + (timeout ?? Timeout);
-        while (!condition())
+        // A read that meets a list the app is refilling counts as "not yet".
+        bool Holds()
+        {
+            try { return condition(); }
+            catch (Exception e) when (e is InvalidOperationException or NullReferenceException or ArgumentException) { return false; }
+        }
+        while (!Holds())
         {
             if (DateTime.UtcNow > end)
                 throw new TimeoutException("Timed out waiting for " + (what ?? "a condition"));
@@ -81,6 +100,35 @@ public sealed class AppFixture : IDisposable
     {
         await WaitUntil(() => Alerts.Count > seen, "an alert", timeout);
         return Alerts[^1];
+    }
+
+    /// <summary>
+    /// Signs in through the sign-in page, as a user would, unless that user already is signed in,
+    /// and waits for the shell rebuilt for the user.
+    /// </summary>
+    public async Task SignInAsync(string login, string password)
+    {
+        if (RuntimeStorage.Instance().CurrentUser?.UserName == login)
+            return;
+        if (RuntimeStorage.Instance().CurrentUser != null)
+            await ServiceHelper.GetService<AppShellViewModel>().LogOutAsync();
+        var vm = (LoginViewModel)(await WaitForPage<LoginPage>()).BindingContext;
+        var shell = Host.Shell;
+        (vm.Login, vm.Password) = (login, password);
+        vm.LoginCommand.Execute(null);
+        await WaitUntil(() => Host.Shell is { } s && s != shell && s.CurrentPage is { Handler: not null } page
+            && CurrentPage is CustomersListPage or ResetPasswordPage, "sign-in as " + login);
+        await Task.Delay(50);
+    }
+
+    /// <summary>Closes every modal and pushed page and forgets the alerts seen so far.</summary>
+    public async Task CloseAllAsync()
+    {
+        var nav = Shell.Current!.Navigation;
+        while (nav.ModalStack.Count > 0)
+            await nav.PopModalAsync();
+        await nav.PopToRootAsync();
+        ClearAlerts();
     }
 
     public void Dispose()

@@ -16,6 +16,8 @@ namespace QUAVERIX.Tests;
 [Collection(AppCollection.Name)]
 public class CashTests(AppFixture app)
 {
+    readonly bool _onMainThread = app.UseMainThread();
+
     Store Store => app.Api.Services.GetRequiredService<Store>();
 
     static readonly Dictionary<string, string> Passwords = new() { ["agent"] = "Agent@123", ["supervisor"] = "Super@123", ["admin"] = "Admin@123" };
@@ -32,23 +34,8 @@ public class CashTests(AppFixture app)
     /// <summary>Signs in as the user if needed and closes whatever is open.</summary>
     async Task SignInAsync(string user)
     {
-        if (RuntimeStorage.Instance().CurrentUser?.UserName != user)
-        {
-            if (RuntimeStorage.Instance().CurrentUser != null)
-                await ServiceHelper.GetService<AppShellViewModel>().LogOutAsync();
-            var login = (LoginViewModel)(await app.WaitForPage<LoginPage>()).BindingContext;
-            (login.Login, login.Password) = (user, Passwords[user]);
-            var shell = app.Host.Shell;
-            login.LoginCommand.Execute(null);
-            // Signed in once the shell rebuilt for the user shows its first tab.
-            await Until(() => app.Host.Shell is { } s && s != shell && s.CurrentPage is CustomersListPage { Handler: not null }
-                && app.Host.Window.Navigation.ModalStack.Count == 0, "sign-in");
-        }
-        var nav = Shell.Current.Navigation;
-        while (nav.ModalStack.Count > 0)
-            await nav.PopModalAsync();
-        await nav.PopToRootAsync();
-        app.ClearAlerts();
+        await app.SignInAsync(user, Passwords[user]);
+        await app.CloseAllAsync();
     }
 
     /// <summary>The Calculator tab's view model, authorized for the signed-in user as on appearing.</summary>
@@ -62,7 +49,7 @@ public class CashTests(AppFixture app)
     /// app's bindings settle before the test types or taps (the app runs on other threads).</summary>
     async Task Until(Func<bool> condition, string what)
     {
-        await app.WaitUntil(() => { try { return condition(); } catch (InvalidOperationException) { return false; } }, what);
+        await app.WaitUntil(condition, what);
         await Task.Delay(50);
     }
 

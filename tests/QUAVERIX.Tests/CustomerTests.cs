@@ -15,6 +15,8 @@ namespace QUAVERIX.Tests;
 [Collection(AppCollection.Name)]
 public class CustomerTests(AppFixture app)
 {
+    readonly bool _onMainThread = app.UseMainThread();
+
     static readonly Guid Cameroon = Guid.Parse("30000000-0000-0000-0000-000000000001");
 
     Store Store => app.Api.Services.GetRequiredService<Store>();
@@ -31,19 +33,8 @@ public class CustomerTests(AppFixture app)
     /// <summary>Signs in as the agent if needed, closes what is open and shows the Customers tab.</summary>
     async Task<CustomerListViewModel> OpenListAsync()
     {
-        if (RuntimeStorage.Instance().CurrentUser?.UserName != "agent")
-        {
-            if (RuntimeStorage.Instance().CurrentUser != null)
-                await ServiceHelper.GetService<AppShellViewModel>().LogOutAsync();
-            var login = (LoginViewModel)(await app.WaitForPage<LoginPage>()).BindingContext;
-            (login.Login, login.Password) = ("agent", "Agent@123");
-            login.LoginCommand.Execute(null);
-            await app.WaitForPage<CustomersListPage>();
-        }
-        var nav = Shell.Current.Navigation;
-        while (nav.ModalStack.Count > 0)
-            await nav.PopModalAsync();
-        await nav.PopToRootAsync();
+        await app.SignInAsync("agent", "Agent@123");
+        await app.CloseAllAsync();
         await Shell.Current.GoToAsync("//tabbar/Customers");
         var list = (CustomerListViewModel)(await app.WaitForPage<CustomersListPage>()).BindingContext;
         list.Searchquery = "";
@@ -53,6 +44,8 @@ public class CustomerTests(AppFixture app)
 
     async Task<CustomerDto> FindInListAsync(CustomerListViewModel list, Guid id)
     {
+        // One load at a time: the load the page started on appearing ends first.
+        await app.WaitUntil(() => !list.IsBusy, "the list loaded");
         list.SyncCommand.Execute(null);
         await app.WaitUntil(() => list.FilteredCustomers.Any(c => c.Id == id), "the customer in the list");
         return list.FilteredCustomers.First(c => c.Id == id);

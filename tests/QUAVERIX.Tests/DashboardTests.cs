@@ -18,6 +18,8 @@ namespace QUAVERIX.Tests;
 [Collection(AppCollection.Name)]
 public class DashboardTests(AppFixture app)
 {
+    readonly bool _onMainThread = app.UseMainThread();
+
     Store Store => app.Api.Services.GetRequiredService<Store>();
 
     /// <summary>A new customer with one account and the collections (amount, days ago) the collector made.</summary>
@@ -51,10 +53,7 @@ public class DashboardTests(AppFixture app)
     {
         if (RuntimeStorage.Instance().CurrentUser != null)
             await ServiceHelper.GetService<AppShellViewModel>().LogOutAsync();
-        var login = (LoginViewModel)(await app.WaitForPage<LoginPage>()).BindingContext;
-        (login.Login, login.Password) = ("admin", "Admin@123");
-        login.LoginCommand.Execute(null);
-        await app.WaitUntil(() => RuntimeStorage.Instance().CurrentUser?.UserName == "admin" && app.CurrentPage is not LoginPage, "the sign-in");
+        await app.SignInAsync("admin", "Admin@123");
         await Shell.Current.GoToAsync("//tabbar/Dashboard");
         var page = await app.WaitForPage<DashboardPage>();
         var vm = (DashboardViewModel)page.BindingContext;

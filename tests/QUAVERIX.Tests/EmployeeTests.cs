@@ -14,6 +14,8 @@ namespace QUAVERIX.Tests;
 [Collection(AppCollection.Name)]
 public class EmployeeTests(AppFixture app)
 {
+    readonly bool _onMainThread = app.UseMainThread();
+
     static readonly Guid Cameroon = Guid.Parse("30000000-0000-0000-0000-000000000001");
 
     Store Store => app.Api.Services.GetRequiredService<Store>();
@@ -32,23 +34,8 @@ public class EmployeeTests(AppFixture app)
     /// <summary>Signs in through the sign-in page if another user (or none) is signed in, then closes what is open.</summary>
     async Task SignInAsync(string login, string password)
     {
-        if (RuntimeStorage.Instance().CurrentUser?.UserName != login)
-        {
-            if (RuntimeStorage.Instance().CurrentUser != null)
-                await ServiceHelper.GetService<AppShellViewModel>().LogOutAsync();
-            LoginPage page = null;
-            await app.WaitUntil(() => (page = app.CurrentPage as LoginPage) != null, "the sign-in page");
-            var vm = (LoginViewModel)page.BindingContext;
-            (vm.Login, vm.Password) = (login, password);
-            vm.LoginCommand.Execute(null);
-            await app.WaitUntil(() => !vm.IsBusy && RuntimeStorage.Instance().CurrentUser?.UserName == login
-                && app.CurrentPage is not (null or LoginPage), "sign-in as " + login);
-        }
-        var nav = Shell.Current.Navigation;
-        while (nav.ModalStack.Count > 0)
-            await nav.PopModalAsync();
-        await nav.PopToRootAsync();
-        app.ClearAlerts();
+        await app.SignInAsync(login, password);
+        await app.CloseAllAsync();
     }
 
     async Task<EmployeeListViewModel> OpenListAsync()

@@ -9,6 +9,8 @@ namespace QUAVERIX.Tests;
 [Collection(AppCollection.Name)]
 public class SessionTests(AppFixture app)
 {
+    readonly bool _onMainThread = app.UseMainThread();
+
     static RuntimeStorage Storage => RuntimeStorage.Instance();
 
     async Task<LoginViewModel> SignedOutAsync()
@@ -21,10 +23,8 @@ public class SessionTests(AppFixture app)
 
     async Task SignInAsync(string login, string password)
     {
-        var vm = await SignedOutAsync();
-        (vm.Login, vm.Password) = (login, password);
-        vm.LoginCommand.Execute(null);
-        await app.WaitUntil(() => app.CurrentPage is CustomersListPage or ResetPasswordPage, "the shell of the user");
+        await SignedOutAsync();
+        await app.SignInAsync(login, password);
     }
 
     static bool TabVisible(string route) =>

@@ -18,6 +18,8 @@ namespace QUAVERIX.Tests;
 [Collection(AppCollection.Name)]
 public class SyncTests(AppFixture app)
 {
+    readonly bool _onMainThread = app.UseMainThread();
+
     static readonly Guid Cameroon = Guid.Parse("30000000-0000-0000-0000-000000000001");
     static readonly Guid Xaf = Guid.Parse("40000000-0000-0000-0000-000000000001");
 
@@ -40,19 +42,8 @@ public class SyncTests(AppFixture app)
     async Task SignInAsync()
     {
         app.Host.SetOnline(true);
-        if (RuntimeStorage.Instance().CurrentUser?.UserName != "agent")
-        {
-            if (RuntimeStorage.Instance().CurrentUser != null)
-                await ServiceHelper.GetService<AppShellViewModel>().LogOutAsync();
-            var login = (LoginViewModel)(await app.WaitForPage<LoginPage>()).BindingContext;
-            (login.Login, login.Password) = ("agent", "Agent@123");
-            login.LoginCommand.Execute(null);
-            await app.WaitForPage<CustomersListPage>();
-        }
-        var nav = Shell.Current.Navigation;
-        while (nav.ModalStack.Count > 0)
-            await nav.PopModalAsync();
-        await nav.PopToRootAsync();
+        await app.SignInAsync("agent", "Agent@123");
+        await app.CloseAllAsync();
         var repository = ServiceHelper.GetService<SqlLiteRepository>();
         foreach (var row in await repository.GetAllDataQueryAsync<Customer>(x => x.SyncAt == null)) await repository.DeleteAsync(row);
         foreach (var row in await repository.GetAllDataQueryAsync<DisplayTransaction>(x => x.SyncAt == null)) await repository.DeleteAsync(row);
@@ -67,15 +58,11 @@ public class SyncTests(AppFixture app)
         return await app.WaitForPage<T>();
     }
 
-    /// <summary>Polls a condition on the app's lists, which its loads may be refilling meanwhile.</summary>
-    Task WaitUntil(Func<bool> condition, string what) =>
-        app.WaitUntil(() => { try { return condition(); } catch (InvalidOperationException) { return false; } }, what);
-
     /// <summary>Shows the DataSync tab and waits for its pending lists: the customers and one collection.</summary>
     async Task<DataSyncViewModel> OpenSyncAsync(int customers, int amount)
     {
         var vm = (DataSyncViewModel)(await OpenTabAsync<DataSyncPage>("DataSync")).BindingContext;
-        await WaitUntil(() => vm.Customers.Count == customers && vm.Transactions.SingleOrDefault()?.Amount == amount && vm.SelectedCurrency != null, "the pending lists");
+        await app.WaitUntil(() => vm.Customers.Count == customers && vm.Transactions.SingleOrDefault()?.Amount == amount && vm.SelectedCurrency != null, "the pending lists");
         return vm;
     }
 
@@ -86,7 +73,7 @@ public class SyncTests(AppFixture app)
         await SignInAsync();
         var list = (CustomerListViewModel)(await OpenTabAsync<CustomersListPage>("Customers")).BindingContext;
         object customer = null;
-        await WaitUntil(() => (customer = list.FilteredCustomers.FirstOrDefault(c => c.Id == account.ClientId)) != null, "the customer in the list");
+        await app.WaitUntil(() => (customer = list.FilteredCustomers.FirstOrDefault(c => c.Id == account.ClientId)) != null, "the customer in the list");
         list.CashCollectCommand.Execute(customer);
         var collect = (CashCollectViewModel)(await app.WaitForPage<CashCollectPage>()).BindingContext;
         await app.WaitUntil(() => collect.ClientAccounts.Count == 1, "the accounts");
