@@ -4,6 +4,7 @@
 extern alias api;
 using System.Text.Json;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 using QUAVERIX.Helpers;
 using QUAVERIX.Views;
 using QUAVERIX.ViewsModels;
@@ -100,6 +101,25 @@ public sealed class AppFixture : IDisposable
     {
         await WaitUntil(() => Alerts.Count > seen, "an alert", timeout);
         return Alerts[^1];
+    }
+
+    public api::QUAVERIX.Api.Store Store => Api.Services.GetRequiredService<api::QUAVERIX.Api.Store>();
+
+    /// <summary>A new customer of the user, with one empty XAF account, stored on the server.</summary>
+    public (api::QUAVERIX.Models.Dtos.ClientDto Client, api::QUAVERIX.Models.Dtos.ClientAccountDto Account) NewCustomerWithAccount(string user = "agent")
+    {
+        var client = Store.CreateClient(Store.FindUser(user)!, new api::QUAVERIX.Models.DataModels.CreateClientModel
+        {
+            FirstName = "Test" + Guid.NewGuid().ToString("N")[..6], LastName = "Tester", Phone = "699000111",
+            CountryId = Guid.Parse("30000000-0000-0000-0000-000000000001")
+        });
+        var account = new api::QUAVERIX.Models.Dtos.ClientAccountDto
+        {
+            Id = Guid.NewGuid(), ClientId = client.Id, DisplayName = "Savings",
+            CurrencyId = Guid.Parse("40000000-0000-0000-0000-000000000001"), CurrencyCode = "XAF"
+        };
+        lock (Store.Gate) Store.Accounts.Add(account);
+        return (client, account);
     }
 
     /// <summary>

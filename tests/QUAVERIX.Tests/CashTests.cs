@@ -7,8 +7,6 @@ using QUAVERIX.Models.Dtos;
 using QUAVERIX.Services;
 using QUAVERIX.Views;
 using QUAVERIX.ViewsModels;
-using ApiAccount = api::QUAVERIX.Models.Dtos.ClientAccountDto;
-using ApiCreateClient = api::QUAVERIX.Models.DataModels.CreateClientModel;
 using Store = api::QUAVERIX.Api.Store;
 
 namespace QUAVERIX.Tests;
@@ -25,9 +23,7 @@ public class CashTests(AppFixture app)
     /// <summary>A customer of the agent with one empty account, stored on the server.</summary>
     (ClientDto Client, Guid AccountId) Customer()
     {
-        var client = Store.CreateClient(Store.FindUser("agent")!, new ApiCreateClient { FirstName = "Cash" + Random.Shared.Next(1000, 9999), LastName = "Tester" });
-        var account = new ApiAccount { Id = Guid.NewGuid(), ClientId = client.Id, DisplayName = "Savings", CurrencyCode = "XAF" };
-        lock (Store.Gate) Store.Accounts.Add(account);
+        var (client, account) = app.NewCustomerWithAccount();
         return (new ClientDto { Id = client.Id, FirstName = client.FirstName, LastName = "Tester" }, account.Id);
     }
 

@@ -7,9 +7,7 @@ using QUAVERIX.Models.DataModels;
 using QUAVERIX.Views;
 using QUAVERIX.ViewsModels;
 using Syncfusion.Maui.Charts;
-using ApiAccount = api::QUAVERIX.Models.Dtos.ClientAccountDto;
 using ApiClient = api::QUAVERIX.Models.Dtos.ClientDto;
-using ApiCreateClient = api::QUAVERIX.Models.DataModels.CreateClientModel;
 using CashTransaction = api::QUAVERIX.Api.CashTransaction;
 using Store = api::QUAVERIX.Api.Store;
 
@@ -26,9 +24,7 @@ public class DashboardTests(AppFixture app)
     (ApiClient Client, Guid Account) Seed(string collector, params (decimal Amount, int DaysAgo)[] collections)
     {
         var user = Store.FindUser(collector)!;
-        var client = Store.CreateClient(user, new ApiCreateClient { FirstName = "Dash" + Guid.NewGuid().ToString("N")[..6], LastName = "Tester" });
-        var account = new ApiAccount { Id = Guid.NewGuid(), ClientId = client.Id, DisplayName = "Savings" };
-        lock (Store.Gate) Store.Accounts.Add(account);
+        var (client, account) = app.NewCustomerWithAccount(collector);
         foreach (var (amount, daysAgo) in collections)
             Store.Collect(user, client.Id, account.Id, amount, DateTime.Now.AddDays(-daysAgo));
         return (client, account.Id);

@@ -10,7 +10,6 @@ using QUAVERIX.Services;
 using QUAVERIX.Views;
 using QUAVERIX.ViewsModels;
 using ApiAccount = api::QUAVERIX.Models.Dtos.ClientAccountDto;
-using ApiCreateClient = api::QUAVERIX.Models.DataModels.CreateClientModel;
 using Store = api::QUAVERIX.Api.Store;
 
 namespace QUAVERIX.Tests;
@@ -21,7 +20,6 @@ public class SyncTests(AppFixture app)
     readonly bool _onMainThread = app.UseMainThread();
 
     static readonly Guid Cameroon = Guid.Parse("30000000-0000-0000-0000-000000000001");
-    static readonly Guid Xaf = Guid.Parse("40000000-0000-0000-0000-000000000001");
 
     Store Store => app.Api.Services.GetRequiredService<Store>();
 
@@ -30,13 +28,7 @@ public class SyncTests(AppFixture app)
     static LocalSqlLiteCoreService Local => ServiceHelper.GetService<LocalSqlLiteCoreService>();
 
     /// <summary>A customer of the agent with one XAF account, stored on the server.</summary>
-    ApiAccount SeedAccount()
-    {
-        var client = Store.CreateClient(Store.FindUser("agent")!, new ApiCreateClient { FirstName = Unique("Sync"), LastName = "Tester", Phone = "699000111", CountryId = Cameroon });
-        var account = new ApiAccount { Id = Guid.NewGuid(), ClientId = client.Id, DisplayName = "Savings", CurrencyId = Xaf, CurrencyCode = "XAF" };
-        lock (Store.Gate) Store.Accounts.Add(account);
-        return account;
-    }
+    ApiAccount SeedAccount() => app.NewCustomerWithAccount().Account;
 
     /// <summary>Online, signed in as the agent, nothing open, and no pending rows left by other tests.</summary>
     async Task SignInAsync()
