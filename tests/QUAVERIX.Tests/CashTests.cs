@@ -42,7 +42,7 @@ public class CashTests(AppFixture app)
     }
 
     /// <summary>Polls a condition over lists the app may be refilling meanwhile, then lets the
-    /// app's bindings settle before the test types or taps (the app runs on other threads).</summary>
+    /// app's bindings settle before the test types or taps.</summary>
     async Task Until(Func<bool> condition, string what)
     {
         await app.WaitUntil(condition, what);
