@@ -32,6 +32,7 @@ public class LocalSqlLiteCoreService
         await _repository.SaveAsync(new DisplayTransaction
         {
             ClientId = model.ClientId, ClientAccountId = model.ClientAccountId, Amount = model.Amount,
+            ClientDisplayName = model.ClientDisplayName, AccountDescription = model.AccountDescription,
             AuthorDisplayName = $"{user?.FirstName} {user?.LastName}".Trim()
         });
         return new ApiResponse<DisplayTransactionDto> { Success = true };

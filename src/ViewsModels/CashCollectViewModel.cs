@@ -104,7 +104,10 @@ namespace QUAVERIX.ViewsModels
             IsBusy = true;
             try
             {
-                var response = await _cashCollectService.CreateCashCollect(new CreateCollectTransactionModel(CurrentClient.Id, SelectedAccount.Id, amount));
+                var response = await _cashCollectService.CreateCashCollect(new CreateCollectTransactionModel(CurrentClient.Id, SelectedAccount.Id, amount)
+                {
+                    ClientDisplayName = CurrentClient.DisplayName, AccountDescription = SelectedAccount.DisplayName
+                });
                 if (response.Success)
                 {
                     Amount = string.Empty;

@@ -166,7 +166,7 @@ public class ClientDetailViewModel : BaseDirectoryViewModel, INotifyPropertyChan
             async void (account) => { await CashCollectAsync(Amount, account.ClientId, account.Id); });
         CreateCardCommand = new Command(async void () => { await CreateCardAsync(); });
         AttachScanCommand = new Command(async void () => { await AttachScanAsync(); });
-        CreateAccountCommand = new Command(async void () => { await CreateAccount(client); });
+        CreateAccountCommand = new Command(async void () => { await CreateAccount(Client); });
         ShowDetailsCommand = new Command<ContactDetailsDto>(async void (dto) => { await ShowContactDetailsAsync(dto); });
         DeleteCommand = new Command<Guid>(
             async void (id) => { await DeleteContactAsync(id); });
@@ -636,7 +636,11 @@ public class ClientDetailViewModel : BaseDirectoryViewModel, INotifyPropertyChan
     {
         try
         {
-            var model = new CreateCollectTransactionModel(ClientId, ClientAccountId, Amount);
+            var model = new CreateCollectTransactionModel(ClientId, ClientAccountId, Amount)
+            {
+                ClientDisplayName = Client.DisplayName,
+                AccountDescription = ClientAccounts.FirstOrDefault(x => x.Id == ClientAccountId)?.DisplayName
+            };
             var response = await _cashcollectservice.CreateCashCollect(model);
             if (response.Success)
             {
@@ -690,7 +694,7 @@ public class ClientDetailViewModel : BaseDirectoryViewModel, INotifyPropertyChan
 
     /// <summary>
     /// Replaces the collections instead of filling them, so each one needs its own PropertyChanged.
-    /// With no matching Id, the previous selection stays as it was.
+    /// With no matching country Id, the previous country stays as it was; the business type is none.
     /// </summary>
     private async Task LoadMetaDataAsync()
     {
@@ -712,11 +716,7 @@ public class ClientDetailViewModel : BaseDirectoryViewModel, INotifyPropertyChan
         var businessTypes = await rts.GetBusinessTypes();
         BusinessTypes = new ObservableCollection<DirectoryItemDto>(businessTypes);
         OnPropertyChanged(nameof(BusinessTypes));
-        var businessType = businessTypes.FirstOrDefault(x => x.Id == Client.BusinessTypeId);
-        if (businessType != null)
-        {
-            SelectedBusinessType = businessType;
-        }
+        SelectedBusinessType = businessTypes.FirstOrDefault(x => x.Id == Client.BusinessTypeId);
     }
 
     private async Task UpdateClientAsync()

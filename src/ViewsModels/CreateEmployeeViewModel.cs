@@ -173,11 +173,12 @@ public class CreateEmployeeViewModel : BaseDirectoryViewModel, INotifyPropertyCh
             {
                 collection.Add(item);
             }
-            // The fields are set directly, so only the Roles notification is raised here; the
+            // The fields are set directly and both are announced, the selection after the list; the
             // first role becomes the selection.
             _roles = collection;
             _selectedRole = _roles.FirstOrDefault();
             OnPropertyChanged(nameof(Roles));
+            OnPropertyChanged(nameof(SelectedRole));
         }
         catch (Exception ex)
         {

@@ -22,8 +22,18 @@ public static class CustomerEndpoints
     }
 
     /// <summary>The names of the files of a multipart upload.</summary>
-    static async Task<List<string>?> FileNames(HttpRequest request) =>
-        request.HasFormContentType ? (await request.ReadFormAsync()).Files.Select(f => f.FileName).ToList() : null;
+    static async Task<List<string>?> FileNames(HttpRequest request)
+    {
+        try
+        {
+            return request.HasFormContentType ? (await request.ReadFormAsync()).Files.Select(f => f.FileName).ToList() : null;
+        }
+        catch (InvalidDataException)
+        {
+            // A multipart body with no file in it (one empty section) can't be read as a form: no file was sent.
+            return null;
+        }
+    }
 
     public static void MapCustomerEndpoints(this WebApplication app)
     {

@@ -144,9 +144,13 @@ public class CustomerTests(AppFixture app)
     [Fact]
     public async Task B3_DetailsSwitchActivatesAndLocks()
     {
+        var business = Seed(Unique("Biz"));
+        business.BusinessTypeId = Guid.Parse("50000000-0000-0000-0000-000000000002");
+        Assert.Equal("Services", (await OpenDetailsAsync(business.Id)).SelectedBusinessType?.DisplayName);
         var client = Seed(Unique("Dora"));
         var vm = await OpenDetailsAsync(client.Id);
         Assert.Equal((client.ClientNo, client.FirstName, "Created"), (vm.ClientNo, vm.FirstName, vm.Status));
+        Assert.Null(vm.SelectedBusinessType);
 
         var toggle = app.CurrentPage!.GetVisualTreeDescendants().OfType<Switch>().Single();
         toggle.IsToggled = true;
@@ -174,9 +178,11 @@ public class CustomerTests(AppFixture app)
     [Fact]
     public async Task B5_CreateAccountShowsInDetails()
     {
+        await OpenDetailsAsync(Seed(Unique("Other")).Id);
         var client = Seed(Unique("Finn"));
         var details = await OpenDetailsAsync(client.Id);
-        details.CreateAccountCommand.Execute(null);
+        // The page's button, as a user taps it after opening another customer first.
+        app.CurrentPage!.GetVisualTreeDescendants().OfType<Button>().Single(b => b.Text == TranslateService.Translate("AddAccount")).Command.Execute(null);
         var vm = (CreateClientAccountViewModel)(await app.WaitForPage<CreateClientAccountPage>()).BindingContext;
         await app.WaitUntil(() => vm.Currencies.Count > 0, "currencies");
         (vm.DisplayName, vm.SelectedCurrency) = ("Savings", vm.Currencies.First(c => c.Code == "XAF"));
@@ -231,7 +237,13 @@ public class CustomerTests(AppFixture app)
         details = await OpenDetailsAsync(client.Id);
         Assert.True(details.IsCardExist);
         details.AttachScanCommand.Execute(null);
-        var scans = (AttachScanViewModel)(await app.WaitForPage<AttachScanPage>()).BindingContext;
+        var empty = (AttachScanViewModel)(await app.WaitForPage<AttachScanPage>()).BindingContext;
+        empty.AttachCommand.Execute(null);
+        Assert.Equal("No file was sent", await AlertMessageAsync());
+        await Shell.Current.Navigation.PopAsync();
+        details.AttachScanCommand.Execute(null);
+        await app.WaitUntil(() => app.CurrentPage?.BindingContext is AttachScanViewModel vm && vm != empty, "a new attach page");
+        var scans = (AttachScanViewModel)app.CurrentPage!.BindingContext;
         app.Host.GiveFiles(TempFile("front.jpg"));
         scans.PickFileCommand.Execute(null);
         app.Host.GiveFiles(TempFile("back.jpg"));

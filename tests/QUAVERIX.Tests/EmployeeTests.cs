@@ -84,6 +84,9 @@ public class EmployeeTests(AppFixture app)
     public async Task D2_AdministratorCreatesAnEmployeeWhoCanSignIn()
     {
         var vm = await OpenCreateAsync("admin", "Admin@123");
+        // The role picker shows the role that is sent when it is left untouched.
+        var rolePicker = app.CurrentPage!.GetVisualTreeDescendants().OfType<Picker>().Single(p => p.ItemsSource == vm.Roles);
+        Assert.Same(vm.SelectedRole, rolePicker.SelectedItem);
         var email = Unique("eva") + "@mail.test";
         (vm.FirstName, vm.LastName, vm.Email, vm.Phone, vm.Address, vm.UserPassword) = ("Eva", "Tester", email, NewPhone(), "Douala", "Eva@12345");
         vm.IsFemale = true;

@@ -3,6 +3,7 @@
 extern alias api;
 using Microsoft.Extensions.DependencyInjection;
 using QUAVERIX.Helpers;
+using QUAVERIX.Models;
 using QUAVERIX.Models.DataModels;
 using QUAVERIX.Models.Entities;
 using QUAVERIX.Repositories;
@@ -50,6 +51,15 @@ public class SyncTests(AppFixture app)
         return await app.WaitForPage<T>();
     }
 
+    /// <summary>Shows the Customers tab and waits for the customer in its list.</summary>
+    async Task<(CustomerListViewModel, CustomerDto)> FindCustomerAsync(Guid id)
+    {
+        var list = (CustomerListViewModel)(await OpenTabAsync<CustomersListPage>("Customers")).BindingContext;
+        CustomerDto customer = null;
+        await app.WaitUntil(() => (customer = list.FilteredCustomers.FirstOrDefault(c => c.Id == id)) != null, "the customer in the list");
+        return (list, customer);
+    }
+
     /// <summary>Shows the DataSync tab and waits for its pending lists: the customers and one collection.</summary>
     async Task<DataSyncViewModel> OpenSyncAsync(int customers, int amount)
     {
@@ -61,11 +71,9 @@ public class SyncTests(AppFixture app)
     [Fact]
     public async Task E1_OfflineCustomerAndCollectionArePending()
     {
-        var account = SeedAccount();
+        var (client, account) = app.NewCustomerWithAccount();
         await SignInAsync();
-        var list = (CustomerListViewModel)(await OpenTabAsync<CustomersListPage>("Customers")).BindingContext;
-        object customer = null;
-        await app.WaitUntil(() => (customer = list.FilteredCustomers.FirstOrDefault(c => c.Id == account.ClientId)) != null, "the customer in the list");
+        var (list, customer) = await FindCustomerAsync(account.ClientId);
         list.CashCollectCommand.Execute(customer);
         var collect = (CashCollectViewModel)(await app.WaitForPage<CashCollectPage>()).BindingContext;
         await app.WaitUntil(() => collect.ClientAccounts.Count == 1, "the accounts");
@@ -86,6 +94,7 @@ public class SyncTests(AppFixture app)
         var vm = await OpenSyncAsync(1, 1500);
         Assert.Equal(name, vm.Customers[0].FirstName);
         Assert.Equal((1500, "Pending"), (vm.Transactions[0].Amount, vm.Transactions[0].State));
+        Assert.Equal((client.FirstName + " Tester", "Savings"), (vm.Transactions[0].ClientDisplayName, vm.Transactions[0].AccountDescription));
         await app.WaitUntil(() => vm.Balance == 4000m, "the total");
         Assert.Equal(0m, account.Balance);
     }
@@ -93,19 +102,29 @@ public class SyncTests(AppFixture app)
     [Fact]
     public async Task E2_SyncSendsPendingRowsAndEmptiesTheLists()
     {
-        var account = SeedAccount();
+        var (client, account) = app.NewCustomerWithAccount();
         await SignInAsync();
         var name = Unique("Synced");
         await Local.SaveCustomerAsync(new CreateClientModel { FirstName = name, LastName = "Ndi", Phone = "677555222", CountryId = Cameroon, DailySavingsAmount = 2000 });
-        await Local.SaveTransactionAsync(new CreateCollectTransactionModel(account.ClientId, account.Id, 1200));
+        // Collected offline from the customer's details.
+        var (list, customer) = await FindCustomerAsync(account.ClientId);
+        list.ViewDetailsCommand.Execute(customer);
+        var details = (ClientDetailViewModel)(await app.WaitForPage<ClientDetailPage>()).BindingContext;
+        await app.WaitUntil(() => details.Client?.Id == client.Id && details.ClientAccounts.Count == 1, "the accounts");
+        app.Host.SetOnline(false);
+        details.Amount = 1200;
+        details.CashCollectCommand.Execute(details.ClientAccounts[0]);
+        Assert.Equal(TranslateService.Translate("success"), (await app.WaitForAlert()).Message);
+        app.Host.SetOnline(true);
 
         var vm = await OpenSyncAsync(1, 1200);
+        Assert.Equal((client.FirstName + " Tester", "Savings"), (vm.Transactions[0].ClientDisplayName, vm.Transactions[0].AccountDescription));
         vm.SyncDataCommand.Execute(null);
         await app.WaitUntil(() => vm.CurrentOperation == "Sync Completed! ()" && vm.Customers.Count == 0 && vm.Transactions.Count == 0, "the synced lists");
 
         Assert.Equal(1200m, account.Balance);
-        var client = Store.Clients.Single(c => c.FirstName == name);
-        Assert.Equal(2000m, Store.Accounts.Single(a => a.ClientId == client.Id).Balance);
+        var synced = Store.Clients.Single(c => c.FirstName == name);
+        Assert.Equal(2000m, Store.Accounts.Single(a => a.ClientId == synced.Id).Balance);
         Assert.Equal(0m, vm.Balance);
     }
 

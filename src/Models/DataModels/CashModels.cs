@@ -6,7 +6,13 @@ namespace QUAVERIX.Models.DataModels;
 public record CreateCollectTransactionModel(
     [property: JsonPropertyName("client_id")] Guid ClientId,
     [property: JsonPropertyName("client_account_id")] Guid ClientAccountId,
-    [property: JsonPropertyName("amount")] int Amount);
+    [property: JsonPropertyName("amount")] int Amount)
+{
+    /// <summary>Kept with a collection made offline only, so that its pending row says whose it is.</summary>
+    [JsonIgnore] public string? ClientDisplayName { get; init; }
+
+    [JsonIgnore] public string? AccountDescription { get; init; }
+}
 
 /// <summary>A withdrawal request on one of the customer's accounts.</summary>
 public record CreateWithdrawalModel(
