@@ -25,6 +25,7 @@ public class Configuration
         public Environements Environements { get; set; }
         public SentrySetting Sentry { get; set; }
         public LocalDatabaseSetting LocalDatabase { get; set; }
+        public JwtSetting Jwt { get; set; }
     }
 
     public class Environements
@@ -52,6 +53,11 @@ public class Configuration
     public class LocalDatabaseSetting
     {
         public string FileName { get; set; }
+    }
+
+    public class JwtSetting
+    {
+        public string SigningKey { get; set; }
     }
 public static class MauiProgram
 {

@@ -13,7 +13,8 @@ public class JwtToken
 
     /// <summary>
     /// Expires at 23:59:59 local time today. Example: at 22:00:00.4 the int cast gives 7199
-    /// seconds. The token carries no claims.
+    /// seconds. The token carries no claims. It is signed with Settings.Jwt.SigningKey from the
+    /// settings file, which ships empty and must be set where the app is deployed.
     /// </summary>
     public string GenerateJWT()
     {
@@ -22,7 +23,7 @@ public class JwtToken
 
         var claims = new List<Claim>();
 
-        var signingKey = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes("votre clé secrète ici")),
+        var signingKey = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(MauiProgram.Configuration.Settings.Jwt.SigningKey)),
             SecurityAlgorithms.HmacSha256);
         var token = new JwtSecurityToken("votre nom d'émetteur ici",
             "votre public ici",

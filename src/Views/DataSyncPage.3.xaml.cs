@@ -23,21 +23,20 @@ public partial class DataSyncPage : ContentPage
     private async Task LoadSyncStatusAsync()
     {
         var isAuthenticated = await _authenticationService.IsAuthenticatedAsync();
+        // DateTime.MinValue is the default and means "never synced". It maps to null so that the
+        // label and the report can tell the cases apart.
+        var storedSyncTime = Preferences.Get("last_sync_time", DateTime.MinValue);
+        _lastSyncTime = storedSyncTime == DateTime.MinValue ? null : storedSyncTime;
         
         if (!isAuthenticated)
         {
-            // This returns before the stored sync time is read, so _lastSyncTime stays null and
-            // the activity report then states that no sync has run.
+            // The stored sync time is read above, so the activity report still shows it.
             StatusLabel.Text = "‚ö† MOD APER√áU - Connexion requise";
             StatusLabel.TextColor = Colors.Orange;
             LastSyncLabel.Text = "Cliquez sur Synchroniser pour aper√ßu des donn√©es";
             return;
         }
 
-        // DateTime.MinValue is the default and means "never synced". It maps to null so that the
-        // label and the report can tell the cases apart.
-        var storedSyncTime = Preferences.Get("last_sync_time", DateTime.MinValue);
-        _lastSyncTime = storedSyncTime == DateTime.MinValue ? null : storedSyncTime;
         var pendingCount = Preferences.Get("pending_sync_count", 0);
         var isOnline = await _apiClientService.IsOnlineAsync();
 

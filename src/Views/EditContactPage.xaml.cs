@@ -15,9 +15,9 @@ public partial class EditContactPage : ContentPage
     }
 
     // Загрузка стран
-    protected override void OnAppearing()
+    protected override async void OnAppearing()
     {
-        _vm.GetCountriesAsync().Wait();
+        await _vm.GetCountriesAsync();
 
         base.OnAppearing();
     }

@@ -242,7 +242,7 @@ namespace QUAVERIX.Views
             var phoneBorder = new Border { Padding = new Thickness(0), Margin = new Thickness(0, 0, 0, 5) };
             var phoneEntry = new CustomEntry { VerticalOptions = LayoutOptions.Center, Keyboard = Keyboard.Telephone };
             phoneEntry.SetValue(CustomEntry.NoUnderlineProperty, true);
-            phoneEntry.SetBinding(Entry.TextProperty, new Binding("CurrentEmployee.Phone", BindingMode.OneWay));
+            phoneEntry.SetBinding(Entry.TextProperty, new Binding("CurrentEmployee.Phone", BindingMode.TwoWay));
             phoneEntry.SetDynamicResource(Entry.PlaceholderProperty, "PhoneNumberPlaceHolder");
             phoneBorder.Content = phoneEntry;
             generalStack.Children.Add(phoneBorder);
@@ -254,7 +254,7 @@ namespace QUAVERIX.Views
             var countryBorder = new Border { Padding = new Thickness(0), Margin = new Thickness(0, 0, 0, 5) };
             var countryPicker = new Picker { ItemDisplayBinding = new Binding("DisplayName") };
             countryPicker.SetBinding(Picker.ItemsSourceProperty, new Binding("Countries"));
-            countryPicker.SetBinding(Picker.SelectedItemProperty, new Binding("SelectedCountry", BindingMode.OneWay));
+            countryPicker.SetBinding(Picker.SelectedItemProperty, new Binding("SelectedCountry", BindingMode.TwoWay));
             countryBorder.Content = countryPicker;
             generalStack.Children.Add(countryBorder);
 
@@ -265,7 +265,7 @@ namespace QUAVERIX.Views
             var addressBorder = new Border { Padding = new Thickness(0), Margin = new Thickness(0, 0, 0, 5) };
             var addressEntry = new CustomEntry { VerticalOptions = LayoutOptions.Center };
             addressEntry.SetValue(CustomEntry.NoUnderlineProperty, true);
-            addressEntry.SetBinding(Entry.TextProperty, new Binding("CurrentEmployee.Address", BindingMode.OneWay));
+            addressEntry.SetBinding(Entry.TextProperty, new Binding("CurrentEmployee.Address", BindingMode.TwoWay));
             addressEntry.SetDynamicResource(Entry.PlaceholderProperty, "AddressPlaceHolder");
             addressBorder.Content = addressEntry;
             generalStack.Children.Add(addressBorder);
@@ -277,7 +277,7 @@ namespace QUAVERIX.Views
             var emailBorder = new Border { Padding = new Thickness(0), Margin = new Thickness(0, 0, 0, 5) };
             var emailEntry = new CustomEntry { VerticalOptions = LayoutOptions.Center, Keyboard = Keyboard.Email };
             emailEntry.SetValue(CustomEntry.NoUnderlineProperty, true);
-            emailEntry.SetBinding(Entry.TextProperty, new Binding("CurrentEmployee.Email", BindingMode.OneWay));
+            emailEntry.SetBinding(Entry.TextProperty, new Binding("CurrentEmployee.Email", BindingMode.TwoWay));
             emailEntry.SetDynamicResource(Entry.PlaceholderProperty, "EmailPlaceHolder");
             emailBorder.Content = emailEntry;
             generalStack.Children.Add(emailBorder);
@@ -301,7 +301,7 @@ namespace QUAVERIX.Views
             var firstNameBorder = new Border { Padding = new Thickness(0), Margin = new Thickness(0, 0, 0, 5) };
             var firstNameEntry = new CustomEntry { VerticalOptions = LayoutOptions.Center };
             firstNameEntry.SetValue(CustomEntry.NoUnderlineProperty, true);
-            firstNameEntry.SetBinding(Entry.TextProperty, new Binding("CurrentEmployee.FirstName", BindingMode.OneWay));
+            firstNameEntry.SetBinding(Entry.TextProperty, new Binding("CurrentEmployee.FirstName", BindingMode.TwoWay));
             firstNameEntry.SetDynamicResource(Entry.PlaceholderProperty, "FirstnamePlaceHolder");
             firstNameBorder.Content = firstNameEntry;
             personalStack.Children.Add(firstNameBorder);
@@ -313,7 +313,7 @@ namespace QUAVERIX.Views
             var lastNameBorder = new Border { Padding = new Thickness(0), Margin = new Thickness(0, 0, 0, 5) };
             var lastNameEntry = new CustomEntry { VerticalOptions = LayoutOptions.Center };
             lastNameEntry.SetValue(CustomEntry.NoUnderlineProperty, true);
-            lastNameEntry.SetBinding(Entry.TextProperty, new Binding("CurrentEmployee.LastName", BindingMode.OneWay));
+            lastNameEntry.SetBinding(Entry.TextProperty, new Binding("CurrentEmployee.LastName", BindingMode.TwoWay));
             lastNameEntry.SetDynamicResource(Entry.PlaceholderProperty, "LastNamePlaceHolder");
             lastNameBorder.Content = lastNameEntry;
             personalStack.Children.Add(lastNameBorder);
@@ -324,10 +324,10 @@ namespace QUAVERIX.Views
 
             var birthDatePicker = new DatePicker
             {
-                MinimumDate = new DateTime(1980, 1, 1),
+                MinimumDate = new DateTime(1900, 1, 1),
                 VerticalOptions = LayoutOptions.Center,
             };
-            birthDatePicker.SetBinding(DatePicker.DateProperty, new Binding("CurrentEmployee.Dob", BindingMode.OneWay));
+            birthDatePicker.SetBinding(DatePicker.DateProperty, new Binding("CurrentEmployee.Dob", BindingMode.TwoWay));
             personalStack.Children.Add(birthDatePicker);
 
             var genderCaption = new Label { Margin = new Thickness(0, 0, 0, 5) };
@@ -338,12 +338,12 @@ namespace QUAVERIX.Views
 
             var maleRadio = new RadioButton();
             maleRadio.SetDynamicResource(RadioButton.ContentProperty, "GenderMale");
-            maleRadio.SetBinding(RadioButton.IsCheckedProperty, new Binding("IsMale", BindingMode.OneWay));
+            maleRadio.SetBinding(RadioButton.IsCheckedProperty, new Binding("IsMale", BindingMode.TwoWay));
             genderRow.Children.Add(maleRadio);
 
             var femaleRadio = new RadioButton();
             femaleRadio.SetDynamicResource(RadioButton.ContentProperty, "GenderFemale");
-            femaleRadio.SetBinding(RadioButton.IsCheckedProperty, new Binding("IsFemale", BindingMode.OneWay));
+            femaleRadio.SetBinding(RadioButton.IsCheckedProperty, new Binding("IsFemale", BindingMode.TwoWay));
             genderRow.Children.Add(femaleRadio);
 
             personalStack.Children.Add(genderRow);
@@ -367,7 +367,7 @@ namespace QUAVERIX.Views
             var createdOnEntry = new CustomEntry { IsEnabled = false, VerticalOptions = LayoutOptions.Center };
             createdOnEntry.SetValue(CustomEntry.NoUnderlineProperty, true);
             createdOnEntry.SetBinding(Entry.TextProperty, new Binding("CurrentEmployee.CreatedAt", BindingMode.OneWay));
-            createdOnEntry.SetDynamicResource(Entry.PlaceholderProperty, "BusinessNamePlaceHolder");
+            createdOnEntry.SetDynamicResource(Entry.PlaceholderProperty, "createdon");
             createdOnBorder.Content = createdOnEntry;
             systemStack.Children.Add(createdOnBorder);
 

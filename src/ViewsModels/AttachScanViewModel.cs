@@ -22,8 +22,8 @@ namespace QUAVERIX.ViewsModels
         private List<byte[]> _scans;
         private readonly IdentityCardService _service;
         /// <summary>
-        /// Every picked or captured file is appended here under the form field "faces"; nothing in
-        /// this class removes parts, so each upload sends all files added so far.
+        /// Every picked or captured file is appended here under the form field "faces"; each upload
+        /// sends the files added since the last one, then starts a new body.
         /// </summary>
         public MultipartFormDataContent AttachedFiles { get; set; } = new MultipartFormDataContent();
         ImageSource fileImage;
@@ -104,7 +104,7 @@ namespace QUAVERIX.ViewsModels
             {
                 IsBusy = true;
 
-                // The whole accumulated AttachedFiles body is sent in one call for CardId.
+                // The files added since the last upload are sent in one call for CardId.
                 var result = await _service.AttachScansAsync(CardId, AttachedFiles);
                 // Success alone is not enough; a null ResponseData is reported through the failure
                 // branch, which shows result.Error or an empty message.
@@ -118,14 +118,18 @@ namespace QUAVERIX.ViewsModels
             catch (Exception ex)
             {
 
-                // Failures are only reported to Sentry, so the user gets no alert when the call
-                // throws.
+                // Failures are reported to Sentry and shown to the user.
                 SentrySdk.CaptureException(ex);
+                await AlertService.DisplayAlertAsync("Exception", ex.Message ?? "");
             }
             finally
             {
                 // Runs on success, failure and exception so the busy indicator is always cleared.
+                // The sent body and its file streams are released; the next files go in a new one.
                 IsBusy = false;
+                AttachedFiles.Dispose();
+                AttachedFiles = new MultipartFormDataContent();
+                OnPropertyChanged(nameof(FileCount));
             }
         }
 
@@ -159,15 +163,22 @@ namespace QUAVERIX.ViewsModels
         }
         private async Task TakePictureAsync()
         {            
-                // Exceptions here are not caught, unlike the file picker path; a null photo means
-                // the capture was cancelled.
-                var photo = await MediaPicker.CapturePhotoAsync();
-            if(photo != null)
+            try
             {
-                FilePath = photo.FullPath;
-                var fileContent = new StreamContent(await photo.OpenReadAsync());
-                AttachedFiles.Add(fileContent, "faces", photo.FileName);
-                OnPropertyChanged("FileCount");
+                // Exceptions here are shown as on the file picker path; a null photo means the
+                // capture was cancelled.
+                var photo = await MediaPicker.CapturePhotoAsync();
+                if(photo != null)
+                {
+                    FilePath = photo.FullPath;
+                    var fileContent = new StreamContent(await photo.OpenReadAsync());
+                    AttachedFiles.Add(fileContent, "faces", photo.FileName);
+                    OnPropertyChanged("FileCount");
+                }
+            }
+            catch (Exception ex)
+            {
+                await AlertService.DisplayAlertAsync("Exception", ex.Message??"");
             }
         }
 

@@ -138,19 +138,20 @@ namespace QUAVERIX.ViewsModels
                 if (result.Success)
                 {
                     var response = result.ResponseData;
-                    // The balance is shown with a fixed "Solde" label, and the error text is shown
-                    // in the same place when the call fails.
+                    // The balance is shown with a fixed "Solde" label; a failure shows the error
+                    // text alone.
                     await AlertService.DisplayAlertAsync(TranslateService.Translate("balance"), $"Solde : {response}");
                 }
                 else
                 {
-                    await AlertService.DisplayAlertAsync(TranslateService.Translate("balance"), $"Solde : {result.Error}");
+                    await AlertService.DisplayAlertAsync(TranslateService.Translate("balance"), result.Error ?? "");
                 }                
             }
             catch (Exception ex)
             {
-                // Exceptions are only written to the console, so the user sees no alert.
+                // Exceptions are written to the console and shown to the user.
                 await Console.Out.WriteLineAsync(ex.Message);
+                await AlertService.DisplayAlertAsync("Exception", ex.Message ?? "");
             }
         }
         public void Logout()

@@ -228,6 +228,7 @@ public class ClientDetailViewModel : BaseDirectoryViewModel, INotifyPropertyChan
             {
                 await AlertService.DisplayAlertAsync(Helpers.TranslateService.Translate("delete"),
                     Helpers.TranslateService.Translate("success"));
+                await GetContactListAsync();
             }
             else
             {

@@ -187,84 +187,98 @@ namespace QUAVERIX.ViewsModels
 
 
         /// <summary>
-        /// IsBusy is reset only on the normal path. An exception from the sync or the database
-        /// calls leaves it true.
+        /// IsBusy is reset on every path; an exception from the sync or the database calls is shown
+        /// as the current operation.
         /// </summary>
         private async Task SyncDataAsync()
         {
             IsBusy = true;
-            var model = default(DataSyncModel);
-            var transactions = Array.Empty<SyncTransactionModel>();
-            var clients = Array.Empty<SyncClientModel>();
-            // The arrays start empty rather than null, so the Length reads in the status text are
-            // always valid, even with nothing to send.
-            if (_transactions.Any())
+            try
             {
-                transactions = [.. _transactions.Select(x => new SyncTransactionModel
-                {                    
-                    CreatedAt = x.CreatedAt,
-                    Id = x.Id,
-                    CreateTransactionModel = x.ToModel()                    
-                })];
-            }
-            if (_customers.Any())
-            {
-                clients = [.. _customers.Select(x => new SyncClientModel
+                var model = default(DataSyncModel);
+                var transactions = Array.Empty<SyncTransactionModel>();
+                var clients = Array.Empty<SyncClientModel>();
+                // The arrays start empty rather than null, so the Length reads in the status text are
+                // always valid, even with nothing to send.
+                if (_transactions.Any())
                 {
-                    Id = x.Id,
-                    ClientModel = x.ToModel(),
-                    CreatedAt = x.CreatedAt
-                })];
-            }
+                    transactions = [.. _transactions.Select(x => new SyncTransactionModel
+                    {                    
+                        CreatedAt = x.CreatedAt,
+                        Id = x.Id,
+                        CreateTransactionModel = x.ToModel()                    
+                    })];
+                }
+                if (_customers.Any())
+                {
+                    clients = [.. _customers.Select(x => new SyncClientModel
+                    {
+                        Id = x.Id,
+                        ClientModel = x.ToModel(),
+                        CreatedAt = x.CreatedAt
+                    })];
+                }
 
-            // SelectedCurrency is only set when at least one Currency directory item exists
-            // locally. With no currencies, reading SelectedCurrency.Id here throws
-            // NullReferenceException.
-            model = new DataSyncModel
-            {                
-                DefaultCurrencyId = SelectedCurrency.Id,
-                AccountingDate = null,
-                Clients = clients,
-                Transactions = transactions
-            };
-            // AccountingDate is sent only when the agent opted in. Otherwise it stays null in the
-            // model. AccountingDate defaults to the UTC date at construction, not the device's
-            // local date.
-            if (ChangeAccountingDate)
+                // SelectedCurrency is only set when at least one Currency directory item exists
+                // locally and the transactions have loaded; without it nothing is sent.
+                if (SelectedCurrency == null)
+                {
+                    CurrentOperation = TranslateService.Translate("RequiredFields");
+                    return;
+                }
+                model = new DataSyncModel
+                {                
+                    DefaultCurrencyId = SelectedCurrency.Id,
+                    AccountingDate = null,
+                    Clients = clients,
+                    Transactions = transactions
+                };
+                // AccountingDate is sent only when the agent opted in. Otherwise it stays null in the
+                // model. AccountingDate defaults to the UTC date at construction, not the device's
+                // local date.
+                if (ChangeAccountingDate)
+                {
+                    model.AccountingDate = AccountingDate;
+                }
+
+                CurrentOperation = $"sync of {model.Clients.Length} customers and {model.Transactions.Length} transactions ...";
+                var response = await _syncService.SyncDataAsync(model);
+                // Local data is changed only when the call succeeds and returns data. Otherwise only
+                // the error text is shown and the lists keep their current contents, so a retry
+                // resends the same items.
+                if (response.Success && response.ResponseData is not null)
+                {
+                    // Only failed transaction results are collected, and their Error texts are joined
+                    // with commas. A fully successful sync shows "Sync Completed! ()".
+                    var errors = response.ResponseData.DisplayTransactions.Where(x => !x.Success).Select(x => x.Error);
+                    var msg = string.Join<string>(',', errors);
+
+                    // The synced data is saved using both the server response and the sent model
+                    // before the local rows are updated from the response. Keep this order when
+                    // changing either call.
+                    await _liteService.SaveSyncedDataAsync(response.ResponseData, model);
+                    CurrentOperation = "update local database";
+                    await _liteService.UpdateDataAfterSyncAsync(response.ResponseData);
+                    CurrentOperation = $"Sync Completed! ({msg})";
+
+                    // Transactions are reloaded before customers; the customer load computes Balance
+                    // again with the customers still pending.
+                    await LoadTransactionsAsync();
+                    await LoadCustomersAsync();
+                }
+                else
+                {
+                    CurrentOperation = response.Error;
+                }
+            }
+            catch (Exception ex)
             {
-                model.AccountingDate = AccountingDate;
+                CurrentOperation = ex.Message;
             }
-
-            CurrentOperation = $"sync of {model.Clients.Length} customers and {model.Transactions.Length} transactions ...";
-            var response = await _syncService.SyncDataAsync(model);
-            // Local data is changed only when the call succeeds and returns data. Otherwise only
-            // the error text is shown and the lists keep their current contents, so a retry
-            // resends the same items.
-            if (response.Success && response.ResponseData is not null)
+            finally
             {
-                // Only failed transaction results are collected, and their Error texts are joined
-                // with commas. A fully successful sync shows "Sync Completed! ()".
-                var errors = response.ResponseData.DisplayTransactions.Where(x => !x.Success).Select(x => x.Error);
-                var msg = string.Join<string>(',', errors);
-
-                // The synced data is saved using both the server response and the sent model
-                // before the local rows are updated from the response. Keep this order when
-                // changing either call.
-                await _liteService.SaveSyncedDataAsync(response.ResponseData, model);
-                CurrentOperation = "update local database";
-                await _liteService.UpdateDataAfterSyncAsync(response.ResponseData);
-                CurrentOperation = $"Sync Completed! ({msg})";
-
-                // Transactions are reloaded before customers; the customer load computes Balance
-                // again with the customers still pending.
-                await LoadTransactionsAsync();
-                await LoadCustomersAsync();
+                IsBusy = false;
             }
-            else
-            {
-                CurrentOperation = response.Error;
-            }
-            IsBusy = false;
         }
 
         private async Task RemoveTransactionAsync(DisplayTransaction entity)

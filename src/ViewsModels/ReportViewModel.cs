@@ -179,8 +179,9 @@ namespace QUAVERIX.ViewsModels
             }
             catch (Exception ex)
             {
-                // Exceptions are only written to the console, with no alert to the user.
+                // Exceptions are written to the console and shown to the user.
                 await Console.Out.WriteLineAsync(ex.Message);
+                await AlertService.DisplayAlertAsync("Exception", ex.Message ?? "");
             }
         }
 

@@ -92,7 +92,7 @@ namespace QUAVERIX.ViewsModels
 
                 // Stored so CloseModalPageAsync can tell whether to pop the page or clear
                 // preferences.
-                _isSuccess = response.Success;
+                _isSuccess = response.Success && response.ResponseData == true;
 
                 // Both the call and the returned flag must be true; a successful call reporting
                 // false is treated as a failure.

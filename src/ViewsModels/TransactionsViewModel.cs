@@ -109,14 +109,14 @@ namespace QUAVERIX.ViewsModels
         {
             IsBusy = true;
             // Cleared before the role check, so users outside both role groups see an empty list
-            // with Balance left unchanged.
+            // and a zero Balance.
             _myTransactions.Clear();
+            Balance = 0;
 
             if (RuntimeStorage.Instance().CurrentUser.Roles.IsInOperationalRoles() || RuntimeStorage.Instance().CurrentUser.Roles.IsInSupervisorRoles())
             {
                 var transactions = await GetMyTodayTransactionsAsync(isSync);
-                // An empty or failed result leaves Balance at its previous value rather than
-                // resetting it to zero.
+                // An empty or failed result leaves Balance at zero.
                 if (transactions.Any())
                 {
                     // Summed over the full result before duplicate ids are dropped, so a repeated

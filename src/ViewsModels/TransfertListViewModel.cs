@@ -130,17 +130,15 @@ namespace QUAVERIX.ViewsModels
                 var response = await cashcollectservice.GetCashTransferAsync();
                 if (response.Success && response.ResponseData != null)
                 {
-                    // On an empty result the method returns before clearing, so items from an
-                    // earlier load stay in the list.
+                    // Refills the same collection instead of assigning a new one, so bindings
+                    // update through collection change events and the CashTransfers setter is not
+                    // used. It is cleared first, so an empty result also empties the list.
+                    _cashTransfers.Clear();
                     if (response.ResponseData.Data.Count ==0)
                     {
                         await AlertService.DisplayAlertAsync("Transferts", "Vous n'avez pas encore de transferts en cours");
                         return;
                     }
-                    // Refills the same collection instead of assigning a new one, so bindings
-                    // update through collection change events and the CashTransfers setter is not
-                    // used.
-                    _cashTransfers.Clear();
                     foreach (CashTransfer cashTransfer in response.ResponseData.Data)
                     {
                         _cashTransfers.Add(cashTransfer);

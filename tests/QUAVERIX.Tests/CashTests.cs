@@ -104,6 +104,18 @@ public class CashTests(AppFixture app)
         var mine = vm.MyTransactions.Where(t => t.Client?.Id == client.Id).Select(t => t.Amount).ToList();
         Assert.Equal([400m, 300m], mine);
         Assert.Equal(vm.MyTransactions.Sum(t => t.Amount), vm.Balance);
+
+        // The supervisor's only collection of the day becomes yesterday's: the reload shows no list and no total.
+        await SignInAsync("supervisor");
+        var supervisor = Store.FindUser("supervisor")!;
+        Store.Collect(supervisor, client.Id, accountId, 500, null);
+        await Shell.Current.GoToAsync("//tabbar/Transactions");
+        var theirs = (TransactionsViewModel)(await app.WaitForPage<TransactionsPage>()).BindingContext;
+        await Until(() => theirs.Balance == 500 && !theirs.IsBusy, "the supervisor's collection");
+        lock (Store.Gate) Store.Transactions.Where(t => t.AuthorId == supervisor.Dto.Id).ToList().ForEach(t => t.CreatedAt = t.CreatedAt.AddDays(-1));
+        theirs.LoadDataCommand.Execute(null);
+        await Until(() => theirs.MyTransactions.Count == 0 && !theirs.IsBusy, "the empty reload");
+        Assert.Equal(0m, theirs.Balance);
     }
 
     [Fact]

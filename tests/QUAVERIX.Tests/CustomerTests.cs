@@ -151,6 +151,7 @@ public class CustomerTests(AppFixture app)
         var vm = await OpenDetailsAsync(client.Id);
         Assert.Equal((client.ClientNo, client.FirstName, "Created"), (vm.ClientNo, vm.FirstName, vm.Status));
         Assert.Null(vm.SelectedBusinessType);
+        Assert.Contains(app.CurrentPage!.GetVisualTreeDescendants().OfType<Picker>(), p => p.ItemsSource == vm.BusinessTypes);
 
         var toggle = app.CurrentPage!.GetVisualTreeDescendants().OfType<Switch>().Single();
         toggle.IsToggled = true;
@@ -237,13 +238,10 @@ public class CustomerTests(AppFixture app)
         details = await OpenDetailsAsync(client.Id);
         Assert.True(details.IsCardExist);
         details.AttachScanCommand.Execute(null);
-        var empty = (AttachScanViewModel)(await app.WaitForPage<AttachScanPage>()).BindingContext;
-        empty.AttachCommand.Execute(null);
+        var scans = (AttachScanViewModel)(await app.WaitForPage<AttachScanPage>()).BindingContext;
+        scans.AttachCommand.Execute(null);
         Assert.Equal("No file was sent", await AlertMessageAsync());
-        await Shell.Current.Navigation.PopAsync();
-        details.AttachScanCommand.Execute(null);
-        await app.WaitUntil(() => app.CurrentPage?.BindingContext is AttachScanViewModel vm && vm != empty, "a new attach page");
-        var scans = (AttachScanViewModel)app.CurrentPage!.BindingContext;
+        // Files picked after that attempt go up from the same page.
         app.Host.GiveFiles(TempFile("front.jpg"));
         scans.PickFileCommand.Execute(null);
         app.Host.GiveFiles(TempFile("back.jpg"));

@@ -28,7 +28,7 @@ public class EmployeeTests(AppFixture app)
     ApiEmployee Seed(string first) => Store.CreateEmployee(new ApiCreateEmployee
     {
         FirstName = first, LastName = "Tester", Phone = NewPhone(), Email = first + "@mail.test", UserPassword = "Pass@123",
-        Dob = new DateTime(1990, 5, 1), HiredOn = DateTime.UtcNow, CountryId = Cameroon, Roles = ["organization_bgo"]
+        Dob = new DateTime(1975, 5, 1), HiredOn = DateTime.UtcNow, CountryId = Cameroon, Roles = ["organization_bgo"]
     }, Store.FindUser("admin")!).Employee!;
 
     /// <summary>Signs in through the sign-in page if another user (or none) is signed in, then closes what is open.</summary>
@@ -97,6 +97,11 @@ public class EmployeeTests(AppFixture app)
         var stored = Store.Employees.Single(e => e.Email == email);
         Assert.Equal(("Active", api::QUAVERIX.Models.Gender.Female), (stored.State, stored.Gender));
 
+        // A page made without its view model handed in, as from a template, uses the one its XAML declares.
+        var bare = new CreateEmployeePage();
+        await Shell.Current.Navigation.PushAsync(bare);
+        await app.WaitUntil(() => ((CreateEmployeeViewModel)bare.BindingContext).Countries?.Count > 0, "countries on a page made without its view model");
+
         await SignInAsync(email, "Eva@12345");
         Assert.Equal(["organization_bgo"], RuntimeStorage.Instance().CurrentUser.Roles.Select(r => r.Role.Code));
     }
@@ -128,6 +133,33 @@ public class EmployeeTests(AppFixture app)
         details.IsActivated = true;
         await app.WaitUntil(() => details.CurrentEmployee.State == "Active", "the employee unlocked");
         Assert.Equal("Active", Store.FindEmployee(employee.Id)!.State);
+    }
+
+    [Fact]
+    public async Task D3_UpdateSavesWhatIsTypedOnThePage()
+    {
+        var employee = Seed(Unique("Edit"));
+        var details = await OpenDetailsAsync(employee.Id);
+        var controls = app.CurrentPage!.GetVisualTreeDescendants();
+        var birthDate = controls.OfType<DatePicker>().Single();
+        Assert.Equal(new DateTime(1975, 5, 1), birthDate.Date);
+
+        var entries = controls.OfType<CustomEntry>().ToList();
+        CustomEntry Showing(string? text) => entries.Single(e => e.Text == text);
+        var (phone, email) = (NewPhone(), Unique("edited") + "@mail.test");
+        (Showing(employee.Phone).Text, Showing(null).Text, Showing(employee.Email).Text) = (phone, "Bafoussam", email);
+        (Showing(employee.FirstName).Text, Showing("Tester").Text) = ("Edited", "Renamed");
+        var gabon = details.Countries.First(c => c.DisplayName == "Gabon");
+        controls.OfType<Picker>().Single(p => p.ItemsSource == details.Countries).SelectedItem = gabon;
+        birthDate.Date = new DateTime(1970, 2, 3);
+        controls.OfType<RadioButton>().Last().IsChecked = true;
+        var seen = app.Alerts.Count;
+        details.UpdateEmployeeCommand.Execute(null);
+
+        Assert.Equal(TranslateService.Translate("success"), (await app.WaitForAlert(seen)).Message);
+        var stored = Store.FindEmployee(employee.Id)!;
+        Assert.Equal((phone, "Bafoussam", email, "Edited", "Renamed"), (stored.Phone, stored.Address, stored.Email, stored.FirstName, stored.LastName));
+        Assert.Equal((gabon.Id, new DateTime(1970, 2, 3), api::QUAVERIX.Models.Gender.Female), (stored.CountryId, stored.Dob, stored.Gender));
     }
 
     [Fact]

@@ -159,6 +159,15 @@ public class SyncTests(AppFixture app)
             await Task.Delay(50);
         Assert.Empty(await Local.GetPendingSyncTransactionAsync());
         Assert.Equal(0m, vm.Balance);
+        vm.SyncDataCommand.Execute(null);
+        await app.WaitUntil(() => vm.CurrentOperation == "Sync Completed! ()", "the sync");
+        Assert.Equal(0m, account.Balance);
+
+        // Nothing is sent without a currency, and the page is not left busy.
+        vm.SelectedCurrency = null;
+        vm.SyncDataCommand.Execute(null);
+        await app.WaitUntil(() => !vm.IsBusy, "the page no longer busy");
+        Assert.Equal(TranslateService.Translate("RequiredFields"), vm.CurrentOperation);
     }
 
     [Fact]
