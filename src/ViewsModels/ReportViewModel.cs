@@ -213,6 +213,7 @@ namespace QUAVERIX.ViewsModels
             catch (Exception ex)
             {
                 await Console.Out.WriteLineAsync(ex.Message);
+                await AlertService.DisplayAlertAsync("Exception", ex.Message ?? "");
             }
         }
     }
