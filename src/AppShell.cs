@@ -1,6 +1,7 @@
 using System;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
+using QUAVERIX.MaterialDesign;
 using QUAVERIX.Views;
 using QUAVERIX.ViewsModels;
 
@@ -43,7 +44,7 @@ public partial class AppShell : Shell
         tabBar.Items.Add(CreateTab("customers", "Customers", "\uE7FB", typeof(CustomersListPage), "IsCustomerTabVisible", "IsCustomerTabVisible"));
         tabBar.Items.Add(CreateTab("transactions", "Transactions", "\uE8E1", typeof(TransactionsPage), "IsTransactionTabVisible", "IsTransactionTabVisible"));
         tabBar.Items.Add(CreateTab("employees", "Employees", "\uE7FD", typeof(EmployeeListPage), "IsEmployeeTabVisible"));
-        tabBar.Items.Add(CreateTab("DataSync", "DataSync", "\uE627", typeof(DataSyncPage), "IsDataSyncTabVisible", "IsDataSyncTabVisible"));
+        tabBar.Items.Add(CreateTab("DataSync", "DataSync", MaterialOutlined.sync, typeof(DataSyncPage), "IsDataSyncTabVisible", "IsDataSyncTabVisible"));
         tabBar.Items.Add(CreateTab("Dashboard", "Dashboard", "\uE6C4", typeof(DashboardPage)));
         tabBar.Items.Add(CreateTab("reports", "Calculator", "\uEA5F", typeof(CalculatorPage)));
         Items.Add(tabBar);

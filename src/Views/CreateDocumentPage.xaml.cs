@@ -3,13 +3,13 @@ namespace QUAVERIX.Views;
 
 public partial class CreateDocumentPage : ContentPage
 {
-        private readonly CreateDocumentViewModel viewModel;
-    public CreateDocumentPage(CreateDocumentViewModel _vm)
+        private readonly CreateDocumentViewModel _vm;
+    public CreateDocumentPage(CreateDocumentViewModel vm)
 	{
-        viewModel = _vm;
+        _vm = vm;
 		InitializeComponent();
 
         // Replaces the XAML-created view model, so bindings use the injected instance.
-        BindingContext = viewModel;
+        BindingContext = _vm;
 	}
 }

@@ -31,8 +31,8 @@ public partial class CustomersListPage : ContentPage
             // A flagged user must reset the password before customers load.
             if (currentUser.RequireChangePassword)
             {
-                var rvm = ServiceHelper.GetService<ResetPasswordViewModel>();
-                rvm.SetUserId(currentUser.Id.ToString());
+                var resetPasswordViewModel = ServiceHelper.GetService<ResetPasswordViewModel>();
+                resetPasswordViewModel.SetUserId(currentUser.Id.ToString());
                 var resetPasswordPage = ServiceHelper.GetService<ResetPasswordPage>();
 
                 Shell.Current.Navigation.PushModalAsync(resetPasswordPage);

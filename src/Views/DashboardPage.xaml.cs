@@ -3,9 +3,6 @@ using QUAVERIX.ViewsModels;
 
 namespace QUAVERIX.Views;
 
-/// <summary>
-/// Views/DashboardPage.xaml.cs
-/// </summary>
 public partial class DashboardPage : ContentPage
 {
 	/// <summary>

@@ -5,6 +5,7 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
 using Microsoft.Maui.Graphics;
 using CommunityToolkit.Maui.Views;
+using QUAVERIX.MaterialDesign;
 using QUAVERIX.ViewsModels;
 using QUAVERIX.Helpers;
 namespace QUAVERIX.Views
@@ -436,7 +437,7 @@ namespace QUAVERIX.Views
             Grid.SetColumn(addContactButton, 1);
             addContactButton.SetValue(VisualElement.BackgroundColorProperty, GetStaticResource("ThemeGreenColor"));
             addContactButton.SetBinding(Button.CommandProperty, new Binding("CreateContactCommand"));
-            var addContactIcon = new FontImageSource { FontFamily = "MaterialOutlined", Glyph = "\uE145" };
+            var addContactIcon = new FontImageSource { FontFamily = "MaterialOutlined", Glyph = MaterialOutlined.add };
             addContactIcon.SetDynamicResource(FontImageSource.ColorProperty, "ThemeButtonColor");
             addContactButton.ImageSource = addContactIcon;
             contactsHeader.Children.Add(addContactButton);
@@ -492,7 +493,7 @@ namespace QUAVERIX.Views
             Grid.SetColumn(addDocumentButton, 1);
             addDocumentButton.SetValue(VisualElement.BackgroundColorProperty, GetStaticResource("ThemeGreenColor"));
             addDocumentButton.SetBinding(Button.CommandProperty, new Binding("CreateDocumentCommand"));
-            var addDocumentIcon = new FontImageSource { FontFamily = "MaterialOutlined", Glyph = "\uE145" };
+            var addDocumentIcon = new FontImageSource { FontFamily = "MaterialOutlined", Glyph = MaterialOutlined.add };
             addDocumentIcon.SetDynamicResource(FontImageSource.ColorProperty, "ThemeButtonColor");
             addDocumentButton.ImageSource = addDocumentIcon;
             documentsHeader.Children.Add(addDocumentButton);
@@ -510,8 +511,7 @@ namespace QUAVERIX.Views
             documentsBorder.Content = documentsStack;
             content.Children.Add(documentsBorder);
 
-            var scroll = new ScrollView { Content = content };
-            Content = scroll;
+            Content = new ScrollView { Content = content };
         }
 
         static object LoadContactTemplate()

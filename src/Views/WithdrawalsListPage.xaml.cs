@@ -9,8 +9,8 @@ public partial class WithdrawalsListPage : ContentPage
     {
         _vm = vmodel;
 		InitializeComponent();
-		// The withdrawal card is built in code (WithdrawalsListPage.2.xaml.cs).
-		WithdrawalsView.ItemTemplate = new DataTemplate(new cs().LoadDataTemplate);
+		// The withdrawal card is built in code (WithdrawalsListPage.WithdrawalItemTemplate.cs).
+		WithdrawalsView.ItemTemplate = new DataTemplate(new WithdrawalItemTemplate().LoadDataTemplate);
 
 		// Set after InitializeComponent, otherwise the view model declared in the XAML would
 		// replace this one.

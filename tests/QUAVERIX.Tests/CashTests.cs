@@ -320,7 +320,7 @@ public class CashTests(AppFixture app)
         var card = (View)list.ItemTemplate.CreateContent();
         page.Content = new ContentView { Content = card };
         card.BindingContext = item;
-        // The first action button is Validate (WithdrawalsListPage.2.xaml.cs).
+        // The first action button is Validate (WithdrawalsListPage.WithdrawalItemTemplate.cs).
         return card.GetVisualTreeDescendants().OfType<Button>().First().IsVisible;
     }
 }

@@ -1,4 +1,3 @@
-#pragma warning disable
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Internals;
@@ -8,11 +7,11 @@ using QUAVERIX.ViewsModels;
 
 namespace QUAVERIX.Views
 {
-    public partial class DataSyncPage : global::Microsoft.Maui.Controls.ContentPage
+    public partial class DataSyncPage : ContentPage
     {
-        private static object CreateTransactionItem() => new cf().LoadDataTemplate();
+        private static object CreateTransactionItem() => new TransactionItemTemplate().LoadDataTemplate();
 
-        private sealed partial class cf
+        private sealed partial class TransactionItemTemplate
         {
             /// <summary>
             /// Builds one list entry per transaction; every binding without an explicit source

@@ -64,9 +64,9 @@ public partial class DataSyncPage : ContentPage
             
             // When a sync time exists but no group flag is set, a generic word is shown instead of
             // an empty list.
-            var widgets = dataTypes.Any() ? string.Join(", ", dataTypes) : "Donn√©es";
+            var syncedTypes = dataTypes.Any() ? string.Join(", ", dataTypes) : "Donn√©es";
 
-            LastSyncLabel.Text = $"‚úì {widgets}\nüìÖ {_lastSyncTime?.ToString("dd/MM/yyyy HH:mm")}";
+            LastSyncLabel.Text = $"‚úì {syncedTypes}\nüìÖ {_lastSyncTime?.ToString("dd/MM/yyyy HH:mm")}";
         }
     }
 

@@ -8,9 +8,9 @@ namespace QUAVERIX.Views;
 
 public partial class DataSyncPage : ContentPage
 {
-	private static object CreateCustomerItem() => new ce().LoadDataTemplate();
+	private static object CreateCustomerItem() => new CustomerItemTemplate().LoadDataTemplate();
 
-	private sealed partial class ce
+	private sealed partial class CustomerItemTemplate
 	{
 		internal object LoadDataTemplate()
 		{

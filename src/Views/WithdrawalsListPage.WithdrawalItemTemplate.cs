@@ -8,7 +8,7 @@ namespace QUAVERIX.Views
 {
     public partial class WithdrawalsListPage : ContentPage
     {
-        private sealed partial class cs
+        private sealed partial class WithdrawalItemTemplate
         {
             internal object LoadDataTemplate()
             {

@@ -1,3 +1,4 @@
+using QUAVERIX.MaterialDesign;
 using QUAVERIX.ViewsModels;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
@@ -129,7 +130,7 @@ namespace QUAVERIX.Views
             Grid.SetColumnSpan(syncButton, 2);
             syncButton.SetBinding(Button.CommandProperty, new Binding("SyncDataCommand"));
             syncButton.SetDynamicResource(VisualElement.BackgroundColorProperty, "ThemeButtonColor");
-            var syncIcon = new FontImageSource { FontFamily = "MaterialOutlined", Glyph = "\uE627" };
+            var syncIcon = new FontImageSource { FontFamily = "MaterialOutlined", Glyph = MaterialOutlined.sync };
             syncIcon.SetDynamicResource(FontImageSource.ColorProperty, "ThemeYellowColor");
             syncButton.ImageSource = syncIcon;
             actionsGrid.Children.Add(syncButton);
@@ -186,8 +187,7 @@ namespace QUAVERIX.Views
             transactionsList.ItemTemplate = new DataTemplate(CreateTransactionItem);
             content.Children.Add(transactionsList);
 
-            var scrollView = new ScrollView { Content = content };
-            Content = scrollView;
+            Content = new ScrollView { Content = content };
         }
     }
 }
