@@ -94,20 +94,20 @@ public class RuntimeStorage
     {
         await InitMetaDataAsync();
         // Kind must match exactly. Each call builds a new list sorted by DisplayName.
-        return _directoryItems!.Where(x => x.Kind == "Country")
+        return _directoryItems!.Where(x => x.Kind == nameof(DirectoryItemKinds.Country))
                .OrderBy(x => x.DisplayName).ToList();
     }
 
     public async Task<IEnumerable<DirectoryItemDto>> GetCurrencies()
     {
         await InitMetaDataAsync();
-        return _directoryItems!.Where(x => x.Kind == "Currency").OrderBy(x => x.DisplayName).ToList();
+        return _directoryItems!.Where(x => x.Kind == nameof(DirectoryItemKinds.Currency)).OrderBy(x => x.DisplayName).ToList();
     }
 
     public async Task<IEnumerable<DirectoryItemDto>> GetBusinessTypes()
     {
         await InitMetaDataAsync();
-        return _directoryItems!.Where(x => x.Kind == "BusinessType").OrderBy(x => x.DisplayName).ToList();
+        return _directoryItems!.Where(x => x.Kind == nameof(DirectoryItemKinds.BusinessType)).OrderBy(x => x.DisplayName).ToList();
     }
 
     public string JwtToken => _jwtToken;

@@ -35,13 +35,11 @@ namespace QUAVERIX.Repositories
 
         public async Task<List<T>> GetAllAsync<T>() where T : Base, new()
         {
-            var list = await Database.Table<T>().ToListAsync();
-            return list;
+            return await Database.Table<T>().ToListAsync();
         }
         public async Task<List<Models.Entities.User>> GetAll()
         {
-            var list = await Database.Table<Models.Entities.User>().ToListAsync();
-            return list;
+            return await Database.Table<Models.Entities.User>().ToListAsync();
         }
 
         public async Task<T> GetItemByIdAsync<T>(int id) where T : Base, new()

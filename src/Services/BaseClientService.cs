@@ -19,9 +19,9 @@ public abstract class BaseClientService
     protected readonly SqlLiteRepository _repository;
     protected readonly LocalSqlLiteCoreService _sqlLiteService;
 
-    protected BaseClientService(IHttpClientFactory client, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService)
+    protected BaseClientService(IHttpClientFactory clientFactory, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService)
     {
-        _clientFactory = client;
+        _clientFactory = clientFactory;
         _repository = repository;
         _sqlLiteService = sqlLiteService;
     }

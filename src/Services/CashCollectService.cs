@@ -11,7 +11,7 @@ namespace QUAVERIX.Services
     /// </summary>
     public class CashCollectService : BaseClientService
     {
-        public CashCollectService(IHttpClientFactory client, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService) : base(client, repository, sqlLiteService)
+        public CashCollectService(IHttpClientFactory clientFactory, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService) : base(clientFactory, repository, sqlLiteService)
         {
         }
 

@@ -7,7 +7,7 @@ namespace QUAVERIX.Services;
 
 public class ClientAccountService : BaseClientService, IClientAccountService
 {
-    public ClientAccountService(IHttpClientFactory client, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService) : base(client, repository, sqlLiteService)
+    public ClientAccountService(IHttpClientFactory clientFactory, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService) : base(clientFactory, repository, sqlLiteService)
     {
     }
 

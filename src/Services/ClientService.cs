@@ -8,7 +8,7 @@ namespace QUAVERIX.Services;
 /// <summary>The signed-in agent's customers: list, create, details, edit, lock, unlock, delete.</summary>
 public class ClientService : BaseClientService
 {
-    public ClientService(IHttpClientFactory client, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService) : base(client, repository, sqlLiteService)
+    public ClientService(IHttpClientFactory clientFactory, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService) : base(clientFactory, repository, sqlLiteService)
     {
     }
 

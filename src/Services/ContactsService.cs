@@ -7,7 +7,7 @@ namespace QUAVERIX.Services;
 
 public class ContactsService : BaseClientService, IContactsService
 {
-    public ContactsService(IHttpClientFactory client, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService) : base(client, repository, sqlLiteService)
+    public ContactsService(IHttpClientFactory clientFactory, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService) : base(clientFactory, repository, sqlLiteService)
     {
     }
 

@@ -10,7 +10,7 @@ namespace QUAVERIX.Services
     /// </summary>
     public class DashboardService : BaseClientService, IDashboardService
     {
-        public DashboardService(IHttpClientFactory client, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService) : base(client, repository, sqlLiteService)
+        public DashboardService(IHttpClientFactory clientFactory, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService) : base(clientFactory, repository, sqlLiteService)
         {
         }
 

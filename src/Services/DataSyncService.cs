@@ -8,7 +8,7 @@ namespace QUAVERIX.Services
     /// <summary>Sends the data kept offline to the server in one batch.</summary>
     public class DataSyncService : BaseClientService, IDataSyncService
     {
-        public DataSyncService(IHttpClientFactory client, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService) : base(client, repository, sqlLiteService)
+        public DataSyncService(IHttpClientFactory clientFactory, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService) : base(clientFactory, repository, sqlLiteService)
         {
         }
 

@@ -7,7 +7,7 @@ namespace QUAVERIX.Services;
 
 public class DirectoryService : BaseClientService, IDirectoryService
 {
-    public DirectoryService(IHttpClientFactory client, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService) : base(client, repository, sqlLiteService)
+    public DirectoryService(IHttpClientFactory clientFactory, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService) : base(clientFactory, repository, sqlLiteService)
     {
     }
 

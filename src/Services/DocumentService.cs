@@ -7,7 +7,7 @@ namespace QUAVERIX.Services;
 
 public class DocumentService : BaseClientService, IDocumentService
 {
-    public DocumentService(IHttpClientFactory client, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService) : base(client, repository, sqlLiteService)
+    public DocumentService(IHttpClientFactory clientFactory, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService) : base(clientFactory, repository, sqlLiteService)
     {
     }
 

@@ -16,7 +16,7 @@ namespace QUAVERIX.Services
     /// </summary>
     public class EmployeeService : BaseClientService, IEmployeeService
     {
-        public EmployeeService(IHttpClientFactory client, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService): base(client, repository, sqlLiteService)
+        public EmployeeService(IHttpClientFactory clientFactory, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService): base(clientFactory, repository, sqlLiteService)
         {
         }
 
@@ -69,9 +69,7 @@ namespace QUAVERIX.Services
         {
             var url = $"/employees/{id}/unlock";
 
-            var model = "";
-
-            return await ProcessRequest<EmployeeDto>(url, HttpMethod.Put, model);
+            return await ProcessRequest<EmployeeDto>(url, HttpMethod.Put, "");
         }
 
         public async Task<ApiResponse<EmployeeDto>> DeleteEmployee(string id)

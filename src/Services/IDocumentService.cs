@@ -9,7 +9,7 @@ namespace QUAVERIX.Services;
 /// </summary>
 public interface IDocumentService
 {
-    Task<ApiResponse<DocumentDto>> CreateAsync(CreateDocumentModel contact);
+    Task<ApiResponse<DocumentDto>> CreateAsync(CreateDocumentModel document);
     Task<ApiResponse<DocumentDto>> UpdateAsync(EditDocumentModel document, Guid documentId);
     Task<ApiResponse<DocumentDto>> DeleteAsync(Guid documentId);
     Task<ApiResponse<DocumentDto[]>> GetForEntityAsync(Guid subjectId, SubjectNames subjectType);

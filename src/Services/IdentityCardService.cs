@@ -7,7 +7,7 @@ namespace QUAVERIX.Services;
 
 public class IdentityCardService : BaseClientService, IIdentityCardService
 {
-    public IdentityCardService(IHttpClientFactory client, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService) : base(client, repository, sqlLiteService)
+    public IdentityCardService(IHttpClientFactory clientFactory, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService) : base(clientFactory, repository, sqlLiteService)
     {
     }
 

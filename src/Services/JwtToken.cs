@@ -23,13 +23,13 @@ public class JwtToken
 
         var claims = new List<Claim>();
 
-        var signingKey = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(MauiProgram.Configuration.Settings.Jwt.SigningKey)),
+        var signingCredentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(MauiProgram.Configuration.Settings.Jwt.SigningKey)),
             SecurityAlgorithms.HmacSha256);
         var token = new JwtSecurityToken("votre nom d'émetteur ici",
             "votre public ici",
             claims,
             expires: DateTime.Now.AddSeconds(remainingSeconds),
-            signingCredentials: signingKey
+            signingCredentials: signingCredentials
         );
         return new JwtSecurityTokenHandler().WriteToken(token);
     }

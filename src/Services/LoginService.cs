@@ -9,7 +9,7 @@ namespace QUAVERIX.Services;
 /// <summary>Sign-in: the user comes back in the data and the token in the message.</summary>
 public class LoginService : BaseClientService, ICoreApiAuthentificationService
 {
-    public LoginService(IHttpClientFactory client, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService) : base(client, repository, sqlLiteService)
+    public LoginService(IHttpClientFactory clientFactory, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService) : base(clientFactory, repository, sqlLiteService)
     {
     }
 

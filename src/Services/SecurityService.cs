@@ -6,7 +6,7 @@ namespace QUAVERIX.Services;
 
 public class SecurityService : BaseClientService
 {
-    public SecurityService(IHttpClientFactory client, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService) : base(client, repository, sqlLiteService)
+    public SecurityService(IHttpClientFactory clientFactory, SqlLiteRepository repository, LocalSqlLiteCoreService sqlLiteService) : base(clientFactory, repository, sqlLiteService)
     {
     }
 

@@ -4,9 +4,6 @@ using System.Globalization;
 using QUAVERIX.Resources.Langues;
 
 
-/// <summary>
-/// Utilities/EnumToLocalizedStringConverter.cs
-/// </summary>
 public class EnumToLocalizedStringConverter : IValueConverter
 {
     /// <summary>

@@ -10,9 +10,6 @@ using PeriodType = QUAVERIX.Models.DataModels.DashboardPeriod;
 using GroupByType = QUAVERIX.Models.DataModels.DashboardGroupBy;
 namespace QUAVERIX.ViewsModels;
 
-/// <summary>
-/// ViewsModels/DashboardViewModel.cs
-/// </summary>
 
 public partial class DashboardViewModel : BaseViewModel, INotifyPropertyChanged
 {

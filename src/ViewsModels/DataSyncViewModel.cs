@@ -1,4 +1,5 @@
 using QUAVERIX.Helpers;
+using QUAVERIX.Models;
 using QUAVERIX.Models.DataModels;
 using QUAVERIX.Models.Dtos;
 using QUAVERIX.Models.Entities;
@@ -161,7 +162,7 @@ namespace QUAVERIX.ViewsModels
         {
             // Currencies are replaced only when some exist, so an empty query leaves the previous
             // list and selection in place.
-            var currencies = await _repository.GetAllDataQueryAsync<DirectoryItem>(x => x.Kind == "Currency");
+            var currencies = await _repository.GetAllDataQueryAsync<DirectoryItem>(x => x.Kind == nameof(DirectoryItemKinds.Currency));
             if (currencies.Any())
             {
                 Currencies.Clear();
