@@ -23,47 +23,40 @@ public static class MauiProgramExtensions
         });
         services.AddSingleton<SqlLiteRepository>();
         services.AddSingleton<LocalSqlLiteCoreService>();
-        // area: session
+        // Session
         services.AddSingleton<LoginService>();
         services.AddSingleton<ICoreApiAuthentificationService>(sp => sp.GetRequiredService<LoginService>());
         services.AddSingleton<SecurityService>();
         services.AddSingleton<DirectoryService>();
         services.AddSingleton<IDirectoryService>(sp => sp.GetRequiredService<DirectoryService>());
-        // end area: session
-        // area: customers
+        // Customers
         services.AddSingleton<ClientService>();
         services.AddSingleton<ClientAccountService>();
         services.AddSingleton<ContactsService>();
         services.AddSingleton<IdentityCardService>();
         services.AddSingleton<DocumentService>();
-        // end area: customers
-        // area: cash
+        // Cash
         services.AddSingleton<CashCollectService>();
-        // end area: cash
-        // area: employees
+        // Employees
         services.AddSingleton<EmployeeService>();
         services.AddSingleton<IEmployeeService>(sp => sp.GetRequiredService<EmployeeService>());
-        // end area: employees
-        // area: sync
+        // Sync
         services.AddSingleton<ISqlLiteSyncMetaDataService, SqlLiteSyncMetaDataService>();
         services.AddSingleton<IDataSyncService, DataSyncService>();
-        // end area: sync
-        // area: dashboard
+        // Dashboard
         services.AddSingleton<IDashboardService, DashboardService>();
-        // end area: dashboard
         return builder;
     }
 
     public static MauiAppBuilder RegisterViewModels(this MauiAppBuilder builder)
     {
         var services = builder.Services;
-        // area: session
+        // Session
         services.AddTransient<AppShellViewModel>();
         services.AddTransient<LoginViewModel>();
         // Set before its page is resolved (CustomersListPage), so one instance serves both.
         services.AddSingleton<ResetPasswordViewModel>();
-        // end area: session
-        // area: customers
+        // Customers
         services.AddTransient<CustomerListViewModel>();
         services.AddTransient<CreateCustomerViewModel>();
         // Set (BindDetailsData, SetClient, SetId) before their page is resolved, so one instance serves both.
@@ -75,8 +68,7 @@ public static class MauiProgramExtensions
         services.AddTransient<CreateContactViewModel>();
         services.AddTransient<CreateIdentityCardViewModel>();
         services.AddTransient<CreateDocumentViewModel>();
-        // end area: customers
-        // area: cash
+        // Cash
         services.AddTransient<CalculatorViewModel>();
         services.AddTransient<TransactionsViewModel>();
         services.AddTransient<CashCollectViewModel>();
@@ -91,28 +83,23 @@ public static class MauiProgramExtensions
         services.AddTransient<CreateWithdrawalViewModel>();
         services.AddTransient<WithdrawalsListViewModel>();
         services.AddTransient<ConfirmTransactionViewModel>();
-        // end area: cash
-        // area: employees
+        // Employees
         services.AddTransient<CreateEmployeeViewModel>();
-        // end area: employees
-        // area: sync
+        // Sync
         services.AddTransient<DataSyncViewModel>();
-        // end area: sync
-        // area: dashboard
+        // Dashboard
         services.AddTransient<DashboardViewModel>();
-        // end area: dashboard
         return builder;
     }
 
     public static MauiAppBuilder RegisterViews(this MauiAppBuilder builder)
     {
         var services = builder.Services;
-        // area: session
+        // Session
         services.AddTransient<AppShell>();
         services.AddTransient<LoginPage>();
         services.AddTransient<ResetPasswordPage>();
-        // end area: session
-        // area: customers
+        // Customers
         services.AddTransient<CustomersListPage>();
         services.AddTransient<CreateCustomerPage>();
         // One details page over the one ClientDetailViewModel: a second page would also run its switch's lock/unlock.
@@ -124,8 +111,7 @@ public static class MauiProgramExtensions
         services.AddTransient<CreateIdentityCardPage>();
         services.AddTransient<CreateDocumentPage>();
         services.AddTransient<EditDocumentPage>();
-        // end area: customers
-        // area: cash
+        // Cash
         services.AddTransient<CalculatorPage>();
         services.AddTransient<TransactionsPage>();
         services.AddTransient<CashCollectPage>();
@@ -139,20 +125,16 @@ public static class MauiProgramExtensions
         services.AddTransient<CreateWithdrawalPage>();
         services.AddTransient<WithdrawalsListPage>();
         services.AddTransient<ConfirmTransactionPage>();
-        // end area: cash
-        // area: employees
+        // Employees
         services.AddTransient<CreateEmployeePage>();
         services.AddTransient<EmployeeListPage>();
         services.AddTransient<EmployeeDetailsPage>();
         services.AddTransient<GenerateTokenPage>();
         services.AddTransient<ActivationPage>();
-        // end area: employees
-        // area: sync
+        // Sync
         services.AddTransient<DataSyncPage>();
-        // end area: sync
-        // area: dashboard
+        // Dashboard
         services.AddTransient<DashboardPage>();
-        // end area: dashboard
         return builder;
     }
 
