@@ -8,10 +8,10 @@ namespace QUAVERIX.ViewsModels
     /// </summary>
     public class BaseViewModel
     {
-        protected readonly HttpClient _client;
+        protected readonly HttpClient _httpClient;
         public BaseViewModel()
         {
-            _client=new HttpClient();
+            _httpClient=new HttpClient();
         }
     }
 }

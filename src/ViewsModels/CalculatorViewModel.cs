@@ -107,8 +107,8 @@ namespace QUAVERIX.ViewsModels
         }
         public async Task WithdrawalsAsync()
         {
-            WithdrawalsListPage listTresoreriePage = ServiceHelper.GetService<WithdrawalsListPage>();
-            await Shell.Current.Navigation.PushAsync(listTresoreriePage);
+            WithdrawalsListPage withdrawalsListPage = ServiceHelper.GetService<WithdrawalsListPage>();
+            await Shell.Current.Navigation.PushAsync(withdrawalsListPage);
         }
         public async Task TresorerieAsync()
         {
@@ -137,10 +137,10 @@ namespace QUAVERIX.ViewsModels
                 var result = await _cashCollectService.Calculate();
                 if (result.Success)
                 {
-                    var response = result.ResponseData;
+                    var balance = result.ResponseData;
                     // The balance is shown with a fixed "Solde" label; a failure shows the error
                     // text alone.
-                    await AlertService.DisplayAlertAsync(TranslateService.Translate("balance"), $"Solde : {response}");
+                    await AlertService.DisplayAlertAsync(TranslateService.Translate("balance"), $"Solde : {balance}");
                 }
                 else
                 {

@@ -24,7 +24,6 @@ public class ClientDetailViewModel : BaseDirectoryViewModel, INotifyPropertyChan
     private bool isBusy;
     private bool _isActivated;
     private bool _isPageLoaded = false;
-    private ClientDto _client;
 
     /// <summary>
     /// While true, assigning IsActivated only updates the bound value and makes no lock or unlock
@@ -195,9 +194,9 @@ public class ClientDetailViewModel : BaseDirectoryViewModel, INotifyPropertyChan
             {
                 Contacts.Clear();
 
-                foreach (var account in response.ResponseData)
+                foreach (var contact in response.ResponseData)
                 {
-                    Contacts.Add(account);
+                    Contacts.Add(contact);
                 }
             }
             else if (response is { Success: false })
@@ -242,10 +241,10 @@ public class ClientDetailViewModel : BaseDirectoryViewModel, INotifyPropertyChan
         }
     }
 
-    public async Task EditContactAsync(Guid Id)
+    public async Task EditContactAsync(Guid contactId)
     {
         var vm = ServiceHelper.GetService<EditContactViewModel>();
-        vm.SetId(Id);
+        vm.SetId(contactId);
         var pageNext = ServiceHelper.GetService<EditContactPage>();
         await Shell.Current.Navigation.PushAsync(pageNext);
     }
@@ -633,14 +632,14 @@ public class ClientDetailViewModel : BaseDirectoryViewModel, INotifyPropertyChan
     /// Sends one collect transaction. A server rejection shows its error text, and exceptions are
     /// shown as an alert rather than thrown.
     /// </summary>
-    public async Task CashCollectAsync(int Amount, Guid ClientId, Guid ClientAccountId)
+    public async Task CashCollectAsync(int amount, Guid clientId, Guid clientAccountId)
     {
         try
         {
-            var model = new CreateCollectTransactionModel(ClientId, ClientAccountId, Amount)
+            var model = new CreateCollectTransactionModel(clientId, clientAccountId, amount)
             {
                 ClientDisplayName = Client.DisplayName,
-                AccountDescription = ClientAccounts.FirstOrDefault(x => x.Id == ClientAccountId)?.DisplayName
+                AccountDescription = ClientAccounts.FirstOrDefault(x => x.Id == clientAccountId)?.DisplayName
             };
             var response = await _cashcollectservice.CreateCashCollect(model);
             if (response.Success)

@@ -33,8 +33,8 @@ public class CreateEmployeeViewModel : BaseDirectoryViewModel, INotifyPropertyCh
         _directoryService = directoryService;
         model = new CreateEmployeeModel();
         // The lambda parameter receives the command parameter and is ignored.
-        CreateCommand = new Command(async (async) => await CreateEmployeeAsync());
-        LoadCountryCommand = new Command(async (async) => await GetCountriesAndRolesAsync());
+        CreateCommand = new Command(async _ => await CreateEmployeeAsync());
+        LoadCountryCommand = new Command(async _ => await GetCountriesAndRolesAsync());
     }
 
     /// <summary>
@@ -155,21 +155,21 @@ public class CreateEmployeeViewModel : BaseDirectoryViewModel, INotifyPropertyCh
             //roles
             var systemRoles = rts.SystemRoles;
             var userRoles = user.Roles.Select(x => x.Role.Code).ToArray();
-            var resulst = new List<string>();
+            var allowedCodes = new List<string>();
             foreach (var item in userRoles)
             {
                 // Codes already collected are skipped, so each allowed code appears once. A user
                 // with both organization_admin and organization_branch_manager gets office_admin,
                 // client, bgo and branch_manager, four codes rather than seven.
-                var roles = GetAllowedRoles(item).Where(x => !resulst.Contains(x));
-                resulst.AddRange(roles);
+                var roles = GetAllowedRoles(item).Where(x => !allowedCodes.Contains(x));
+                allowedCodes.AddRange(roles);
             }
 
             // System roles are matched by Description against the allowed codes, and keep the
             // order of SystemRoles, not of the map.
-            var methodRoles = systemRoles.Where(x => resulst.Contains(x.Description)).ToList();
+            var assignableRoles = systemRoles.Where(x => allowedCodes.Contains(x.Description)).ToList();
             ObservableCollection<LookupDetailsDto> collection = new ObservableCollection<LookupDetailsDto>();
-            foreach (var item in methodRoles)
+            foreach (var item in assignableRoles)
             {
                 collection.Add(item);
             }

@@ -74,13 +74,9 @@ namespace QUAVERIX.ViewsModels
             }
         }
 
-        /// <summary>
-        /// This hides the base event. Notifications from this class's setters go only through this
-        /// event.
-        /// </summary>
-        public new event PropertyChangedEventHandler PropertyChanged;
+        public event PropertyChangedEventHandler PropertyChanged;
 
-        protected new virtual void OnPropertyChanged(string propertyName = null)
+        protected virtual void OnPropertyChanged(string propertyName = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
@@ -95,7 +91,7 @@ namespace QUAVERIX.ViewsModels
 
         }
 
-        // ✅ Constructor used for DI
+        // Constructor used for DI
         public CreateIdentityCardViewModel(DirectoryService directoryService, IdentityCardService cardService)
         {
             _directoryService = directoryService;
@@ -139,7 +135,7 @@ namespace QUAVERIX.ViewsModels
 
             try
             {
-                IEnumerable<DirectoryItemDto?>? countries = await RuntimeStorage.Instance().GetCountries();
+                var countries = await RuntimeStorage.Instance().GetCountries();
                 // This is a sorted copy for display. The preselection is searched in the unsorted
                 // source, which holds the same items.
                 Countries = new ObservableCollection<DirectoryItemDto>(countries.OrderBy(x => x.DisplayName));

@@ -124,19 +124,19 @@ public partial class DashboardViewModel : BaseViewModel, INotifyPropertyChanged
     public async Task LoadFilters()
     {
         var response = await api.GetFilterAsync();
-        var datas = response.ResponseData;
-        if (datas is null)
+        var filters = response.ResponseData;
+        if (filters is null)
         {
             await AlertService.DisplayAlertAsync(TranslateService.Translate("error"), response.Error ?? "");
             return;
         }
 
-        if (datas.Clients is not null)
+        if (filters.Clients is not null)
         {
             // A placeholder entry is inserted at index 0 and its label counts the real
             // entries before insertion, e.g. 4 clients give "(4)" in a list of 5.
-            datas.Clients.Insert(0, new DashboardFilterItem() { DisplayName = AppResources.SelectClient + " (" + datas.Clients.Count + ")" });
-            Clients = new ObservableCollection<DashboardFilterItem>(datas.Clients);
+            filters.Clients.Insert(0, new DashboardFilterItem() { DisplayName = AppResources.SelectClient + " (" + filters.Clients.Count + ")" });
+            Clients = new ObservableCollection<DashboardFilterItem>(filters.Clients);
             if (SelectedClient is null)
             {
                 // An existing client choice survives a reload; only an empty selection
@@ -145,25 +145,25 @@ public partial class DashboardViewModel : BaseViewModel, INotifyPropertyChanged
             }
         }
 
-        if (datas.Employees is not null)
+        if (filters.Employees is not null)
         {
-            datas.Employees.Insert(0, new DashboardFilterItem() { DisplayName = AppResources.SelectEmployee + " (" + datas.Employees.Count + ")" });
-            Employees = new ObservableCollection<DashboardFilterItem>(datas.Employees);
+            filters.Employees.Insert(0, new DashboardFilterItem() { DisplayName = AppResources.SelectEmployee + " (" + filters.Employees.Count + ")" });
+            Employees = new ObservableCollection<DashboardFilterItem>(filters.Employees);
             // Unlike clients, the employee selection is reset on every load.
             SelectedEmployee = Employees.Count > 0 ? Employees[0] : new();
         }
 
-        if (datas.Branches is not null)
+        if (filters.Branches is not null)
         {
-            datas.Branches.Insert(0, new DashboardFilterItem() { DisplayName = AppResources.BranchsCheckboxes + " (" + datas.Branches.Count + ")" });
-            Branches = new ObservableCollection<DashboardFilterItem>(datas.Branches);
+            filters.Branches.Insert(0, new DashboardFilterItem() { DisplayName = AppResources.BranchsCheckboxes + " (" + filters.Branches.Count + ")" });
+            Branches = new ObservableCollection<DashboardFilterItem>(filters.Branches);
             SelectedBranch = Branches.Count > 0 ? Branches[0] : new();
         }
 
-        if (datas.Accounts is not null)
+        if (filters.Accounts is not null)
         {
-            datas.Accounts.Insert(0, new DashboardFilterItem() { DisplayName = AppResources.SelectAccount + " (" + datas.Accounts.Count + ")" });
-            Accounts = new ObservableCollection<DashboardFilterItem>(datas.Accounts);
+            filters.Accounts.Insert(0, new DashboardFilterItem() { DisplayName = AppResources.SelectAccount + " (" + filters.Accounts.Count + ")" });
+            Accounts = new ObservableCollection<DashboardFilterItem>(filters.Accounts);
             SelectedAccount = Accounts.Count > 0 ? Accounts[0] : new();
         }
     }
@@ -192,16 +192,16 @@ public partial class DashboardViewModel : BaseViewModel, INotifyPropertyChanged
 
             // With no period selected, a default Frequency is sent; GroupBy is still applied to
             // it.
-            DashboardRequestModel CurrentFrequency = new(default, default);
+            DashboardRequestModel request = new(default, default);
 
             if (SelectedPeriod is not null)
             {
-                CurrentFrequency = CurrentFrequency with { Period = SelectedPeriod.Key };
+                request = request with { Period = SelectedPeriod.Key };
             }
 
             if (SelectedGroupBy is not null)
             {
-                CurrentFrequency = CurrentFrequency with { GroupBy = SelectedGroupBy.Key };
+                request = request with { GroupBy = SelectedGroupBy.Key };
             }
 
             DateTime? StartDate = null;
@@ -211,26 +211,26 @@ public partial class DashboardViewModel : BaseViewModel, INotifyPropertyChanged
             // null dates even if pickers hold values.
             if (ShowCustomDate && Start is not null)
             {
-                StartDate = (DateTime)Start;
+                StartDate = Start;
             }
             if (ShowCustomDate && End is not null)
             {
-                EndDate = (DateTime)End;
+                EndDate = End;
             }
 
 
             var clientId = (SelectedClient is not null) ? SelectedClient.Id : null;
-            var empClientId = (SelectedEmployee is not null) ? SelectedEmployee.Id : null;
-            var datas = await api.GetTransactionsReportsAsync(CurrentFrequency with { ClientId = clientId, EmployeeId = empClientId, AccountId = SelectedAccount?.Id, BranchId = SelectedBranch?.Id, Start = StartDate, End = EndDate });
+            var employeeId = (SelectedEmployee is not null) ? SelectedEmployee.Id : null;
+            var response = await api.GetTransactionsReportsAsync(request with { ClientId = clientId, EmployeeId = employeeId, AccountId = SelectedAccount?.Id, BranchId = SelectedBranch?.Id, Start = StartDate, End = EndDate });
 
             List<string> errors = [];
 
-            if (datas is not null)
+            if (response is not null)
             {
 
-                if (datas.ResponseData is not null)
+                if (response.ResponseData is not null)
                 {
-                    Report = datas.ResponseData;
+                    Report = response.ResponseData;
                 }
 
                 // If both chart kinds were hidden, both are turned back on so the report is never
@@ -247,25 +247,25 @@ public partial class DashboardViewModel : BaseViewModel, INotifyPropertyChanged
                 // alert.
                 if (errors.Count > 0)
                 {
-                    await AlertService.DisplayAlertAsync(TranslateService.Translate("error"), datas.Message + "\n" + string.Join("\n", errors));
+                    await AlertService.DisplayAlertAsync(TranslateService.Translate("error"), response.Message + "\n" + string.Join("\n", errors));
                 }
                 else
                 {
-                    if (!string.IsNullOrEmpty(datas.Message ?? datas.Error))
+                    if (!string.IsNullOrEmpty(response.Message ?? response.Error))
                     {
-                        if (datas.Success)
+                        if (response.Success)
                         {
-                            await AlertService.DisplayAlertAsync(TranslateService.Translate("success"), datas.Message);
+                            await AlertService.DisplayAlertAsync(TranslateService.Translate("success"), response.Message);
                         }
                         else
                         {
-                            await AlertService.DisplayAlertAsync(TranslateService.Translate("error"), datas.Message ?? datas.Error);
+                            await AlertService.DisplayAlertAsync(TranslateService.Translate("error"), response.Message ?? response.Error);
                         }
                     }
                 }
             }
         }
-        catch (TimeoutException timeout_ex)
+        catch (TimeoutException)
         {
             await AlertService.DisplayAlertAsync(TranslateService.Translate("error"), AppResources.ServerConnectivityCheck);
             IsBusy = false;

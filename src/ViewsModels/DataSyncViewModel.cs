@@ -46,9 +46,9 @@ namespace QUAVERIX.ViewsModels
             IDataSyncService syncService,
             LocalSqlLiteCoreService localService,
             DirectoryService directoryService,
-            ISqlLiteSyncMetaDataService synMetaDataService)
+            ISqlLiteSyncMetaDataService syncMetaDataService)
         {
-            _metaService = synMetaDataService;
+            _metaService = syncMetaDataService;
             _directoryService = directoryService;
             _liteService = localService;
             _syncService = syncService;
@@ -60,7 +60,7 @@ namespace QUAVERIX.ViewsModels
             CustomerLoadCommand = new Command(async () => await LoadCustomersAsync());
             TransactionsLoadCommand = new Command(async () => await LoadTransactionsAsync());
             SyncDataCommand = new Command(async () => await SyncDataAsync());
-            RemoveTransactionCommand = new Command<DisplayTransaction>(async id => await RemoveTransactionAsync(id));
+            RemoveTransactionCommand = new Command<DisplayTransaction>(async transaction => await RemoveTransactionAsync(transaction));
         }
 
         public ObservableCollection<ClientDto> Customers { get; private set; }
@@ -143,9 +143,7 @@ namespace QUAVERIX.ViewsModels
         /// </summary>
         private async Task LoadCustomersAsync()
         {
-            var db = await _repository.GetAllDataQueryAsync<Customer>(x => x.SyncAt == null);
-
-            _customers = db;
+            _customers = await _repository.GetAllDataQueryAsync<Customer>(x => x.SyncAt == null);
             Customers.Clear();
             foreach (Customer item in _customers)
             {
@@ -172,8 +170,8 @@ namespace QUAVERIX.ViewsModels
                 }
                 SelectedCurrency = currencies[0].Dto;
             }
-            var db = await _liteService.GetPendingSyncTransactionAsync();
-            _transactions = db.ToList();
+            var pending = await _liteService.GetPendingSyncTransactionAsync();
+            _transactions = pending.ToList();
             Transactions.Clear();
             foreach (var item in _transactions)
             {
@@ -196,7 +194,6 @@ namespace QUAVERIX.ViewsModels
             IsBusy = true;
             try
             {
-                var model = default(DataSyncModel);
                 var transactions = Array.Empty<SyncTransactionModel>();
                 var clients = Array.Empty<SyncClientModel>();
                 // The arrays start empty rather than null, so the Length reads in the status text are
@@ -227,7 +224,7 @@ namespace QUAVERIX.ViewsModels
                     CurrentOperation = TranslateService.Translate("RequiredFields");
                     return;
                 }
-                model = new DataSyncModel
+                var model = new DataSyncModel
                 {                
                     DefaultCurrencyId = SelectedCurrency.Id,
                     AccountingDate = null,
@@ -252,7 +249,7 @@ namespace QUAVERIX.ViewsModels
                     // Only failed transaction results are collected, and their Error texts are joined
                     // with commas. A fully successful sync shows "Sync Completed! ()".
                     var errors = response.ResponseData.DisplayTransactions.Where(x => !x.Success).Select(x => x.Error);
-                    var msg = string.Join<string>(',', errors);
+                    var msg = string.Join(',', errors);
 
                     // The synced data is saved using both the server response and the sent model
                     // before the local rows are updated from the response. Keep this order when

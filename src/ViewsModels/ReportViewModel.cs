@@ -136,8 +136,8 @@ namespace QUAVERIX.ViewsModels
             _service = service;
          
             // The commands ignore their parameter; each method catches its own exceptions.
-            PrintCommand = new Command(async (async) => await PrintAsync());
-            LoadDataCommand = new Command(async (async) => await GetReportAsync());
+            PrintCommand = new Command(async _ => await PrintAsync());
+            LoadDataCommand = new Command(async _ => await GetReportAsync());
             
         }
         /// <summary>

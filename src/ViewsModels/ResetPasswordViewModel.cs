@@ -8,8 +8,7 @@ using Microsoft.Maui.Storage;
 namespace QUAVERIX.ViewsModels
 {
     /// <summary>
-    /// View model for the password change form; it declares its own PropertyChanged and IsBusy,
-    /// which hide any same-named members inherited from BaseViewModel.
+    /// View model for the password change form.
     /// </summary>
     public class ResetPasswordViewModel : BaseViewModel, INotifyPropertyChanged
     {

@@ -159,7 +159,7 @@ namespace QUAVERIX.ViewsModels
 
                 if (response.Success)
                 {
-                    if (response.Success && response.ResponseData != null)
+                    if (response.ResponseData != null)
                     {
                         return response.ResponseData;
                     }

@@ -69,8 +69,7 @@ namespace QUAVERIX.ViewsModels
             _cashTransfers = new ObservableCollection<CashTransfer>();
 
             LoadCommand = new Command(async () => await GetCashTransfers());
-            // The command parameter is the whole CashTransfer, not an id.
-            CompleteTransfertCommand = new Command<CashTransfer>(async (id) => await CompleteTransfer(id));
+            CompleteTransfertCommand = new Command<CashTransfer>(async (transfer) => await CompleteTransfer(transfer));
             ViewTransferDetails = new Command<CashTransfer>(async (transfer) => await ViewDetails(transfer));
         }
 
@@ -124,9 +123,9 @@ namespace QUAVERIX.ViewsModels
             try
             {
                 // The employee's cash on hand, shown above the list.
-                var balance = await cashcollectservice.Calculate();
-                if (balance.Success)
-                    Balance = balance.ResponseData;
+                var balanceResponse = await cashcollectservice.Calculate();
+                if (balanceResponse.Success)
+                    Balance = balanceResponse.ResponseData;
                 var response = await cashcollectservice.GetCashTransferAsync();
                 if (response.Success && response.ResponseData != null)
                 {
