@@ -167,7 +167,7 @@ public sealed class PhoneHost
         {
             _shell.Navigated += OnShellNavigated;
             _shell.PropertyChanged += OnShellPropertyChanged;
-            if (((IWindow)Window).Handler != null && Window.IsActivated)
+            if (Window.Handler != null && Window.IsActivated)
                 ShowShellContent();
         }
     }

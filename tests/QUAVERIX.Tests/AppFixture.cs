@@ -136,7 +136,7 @@ public sealed class AppFixture : IDisposable
         var shell = Host.Shell;
         (vm.Login, vm.Password) = (login, password);
         vm.LoginCommand.Execute(null);
-        await WaitUntil(() => Host.Shell is { } s && s != shell && s.CurrentPage is { Handler: not null } page
+        await WaitUntil(() => Host.Shell is { } s && s != shell && s.CurrentPage is { Handler: not null }
             && CurrentPage is CustomersListPage or ResetPasswordPage, "sign-in as " + login);
         await Task.Delay(50);
     }

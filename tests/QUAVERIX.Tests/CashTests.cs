@@ -316,8 +316,7 @@ public class CashTests(AppFixture app)
     static bool ValidateButtonShown(WithdrawalsListViewModel vm, WithdrawalDto item)
     {
         var page = new ContentPage { BindingContext = vm };
-        var list = new CollectionView { ItemTemplate = ServiceHelper.GetService<WithdrawalsListPage>().FindByName<CollectionView>("WithdrawalsView").ItemTemplate };
-        var card = (View)list.ItemTemplate.CreateContent();
+        var card = (View)ServiceHelper.GetService<WithdrawalsListPage>().FindByName<CollectionView>("WithdrawalsView").ItemTemplate.CreateContent();
         page.Content = new ContentView { Content = card };
         card.BindingContext = item;
         // The first action button is Validate (WithdrawalsListPage.WithdrawalItemTemplate.cs).
